@@ -1,0 +1,9 @@
+using MegaCrit.Sts2.Core.Nodes.Combat;
+using Godot;
+
+namespace lifemastermod.Scripts.Nodes
+{
+    public partial class NMarisaEnergyCounter : NEnergyCounter{
+        
+    }
+}
