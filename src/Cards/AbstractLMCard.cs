@@ -65,7 +65,7 @@ public abstract class AbstractLMCard : CustomCardModel,ISignatureCard
 	protected override bool ShouldGlowGoldInternal => (ShouldGlowGoldMicCard||IsFlashing);
 	public bool ShouldGlowGoldMicCard = false;
 
-	public AbstractLMCard(int energyCost, CardType type, CardRarity rarity, TargetType targetType, bool shouldShowInCardLibrary = true, bool autoAdd = true) : base(energyCost, type, rarity, targetType, shouldShowInCardLibrary, autoAdd)
+	public AbstractLMCard(int cost, CardType type, CardRarity rarity, TargetType target, bool showInCardLibrary = true, bool autoAdd = true) : base(cost, type, rarity, target, showInCardLibrary, autoAdd)
 	{
 		
 	}

@@ -18,7 +18,7 @@ using MegaCrit.Sts2.Core.Models.Monsters;
 
 namespace lifemastermod.Scripts.Cards;
 
-[Pool(typeof(LifeMasterCardPool))]
+[Pool(typeof(LMCardPool))]
 public class DarkDream()
     : AbstractLMCard(0, CardType.Skill, CardRarity.Rare, TargetType.Self, true)
 {

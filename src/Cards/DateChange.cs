@@ -14,7 +14,7 @@ using MegaCrit.Sts2.Core.Models;
 
 namespace lifemastermod.Scripts.Cards;
 
-[Pool(typeof(LifeMasterCardPool))]
+[Pool(typeof(LMCardPool))]
 public class DateChange() : AbstractLMCard(0, CardType.Skill, CardRarity.Rare, TargetType.Self)
 {
     public override IEnumerable<CardKeyword> CanonicalKeywords => base.CanonicalKeywords!.Concat([

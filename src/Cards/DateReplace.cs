@@ -14,7 +14,7 @@ using MegaCrit.Sts2.Core.Models;
 
 namespace lifemastermod.Scripts.Cards;
 
-[Pool(typeof(LifeMasterCardPool))]
+[Pool(typeof(LMCardPool))]
 public class DateReplace() : AbstractLMCard(1, CardType.Skill, CardRarity.Uncommon, TargetType.Self)
 {
     public override IEnumerable<CardKeyword> CanonicalKeywords => base.CanonicalKeywords!.Concat([

@@ -20,7 +20,7 @@ using MegaCrit.Sts2.Core.ValueProps;
 
 namespace lifemastermod.Scripts.Cards;
 
-[Pool(typeof(LifeMasterCardPool))]
+[Pool(typeof(LMCardPool))]
 public class DeathFate()
     : AbstractLMCard(3, CardType.Attack, CardRarity.Rare, TargetType.AnyEnemy, true)
 {

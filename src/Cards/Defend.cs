@@ -13,7 +13,7 @@ using MegaCrit.Sts2.Core.ValueProps;
 
 namespace lifemastermod.Scripts.Cards;
 
-[Pool(typeof(LifeMasterCardPool))]
+[Pool(typeof(LMCardPool))]
 public class Defend()
     : AbstractLMCard(1, CardType.Skill, CardRarity.Basic, TargetType.Self)
 {

@@ -15,7 +15,7 @@ using MegaCrit.Sts2.Core.ValueProps;
 
 namespace lifemastermod.Scripts.Cards;
 
-[Pool(typeof(LifeMasterCardPool))]
+[Pool(typeof(LMCardPool))]
 public class Eliminate()
     : AbstractLMCard(1, CardType.Skill, CardRarity.Common, TargetType.Self)
 {

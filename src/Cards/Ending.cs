@@ -39,7 +39,7 @@ namespace lifemastermod.Scripts.Cards;
 /// tag.
 /// </summary>
 public class Ending() : AbstractLMCard(
-    0, CardType.Attack, CardRarity.Rare, targetType: TargetType.AllEnemies, true,
+    0, CardType.Attack, CardRarity.Rare, target: TargetType.AllEnemies, true,
     true)
 {
     protected override HashSet<CardTag> CanonicalTags => [LMCardTags.Create];

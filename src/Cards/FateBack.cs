@@ -31,7 +31,7 @@ using MegaCrit.Sts2.Core.Combat;
 namespace lifemastermod.Scripts.Cards;
 
 public class FateBack() : AbstractLMCard(
-    1, CardType.Attack, CardRarity.Uncommon, targetType: TargetType.AnyEnemy, true,
+    1, CardType.Attack, CardRarity.Uncommon, target: TargetType.AnyEnemy, true,
     true)
 {
     protected override IEnumerable<IHoverTip> ExtraHoverTips =>

@@ -35,7 +35,7 @@ namespace lifemastermod.Scripts.Cards;
 /// card pool, and the player who plays it receives none.
 /// </summary>
 public class FateBuild() : AbstractLMCard(
-    3, CardType.Skill, CardRarity.Rare, targetType: TargetType.AllAllies, true,
+    3, CardType.Skill, CardRarity.Rare, target: TargetType.AllAllies, true,
     true)
 {
     public override CardMultiplayerConstraint MultiplayerConstraint => CardMultiplayerConstraint.MultiplayerOnly;

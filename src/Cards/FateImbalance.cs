@@ -32,7 +32,7 @@ using MegaCrit.Sts2.Core.Nodes.Cards;
 namespace lifemastermod.Scripts.Cards;
 
 public class FateImbalance() : AbstractLMCard(
-    0, CardType.Skill, CardRarity.Rare, targetType: TargetType.Self, true,
+    0, CardType.Skill, CardRarity.Rare, target: TargetType.Self, true,
     true)
 {
     protected override IEnumerable<IHoverTip> ExtraHoverTips =>

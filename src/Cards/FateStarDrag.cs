@@ -43,7 +43,7 @@ namespace lifemastermod.Scripts.Cards;
 /// it was played or discarded.
 /// </summary>
 public class FateStarDrag() : AbstractLMCard(
-    2, CardType.Skill, CardRarity.Uncommon, targetType: TargetType.Self, true,
+    2, CardType.Skill, CardRarity.Uncommon, target: TargetType.Self, true,
     true)
 {
     protected override HashSet<CardTag> CanonicalTags => [LMCardTags.Group];

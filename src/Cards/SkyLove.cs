@@ -18,8 +18,8 @@ public class SkyLove() : AbstractLMCard(
     type: CardType.Attack,
     rarity: CardRarity.Uncommon,
     target: TargetType.AnyEnemy,
-    IsTransform: true,
-    IsForge: true
+    showInCardLibrary: true,
+    autoAdd: true
 )
 {
     public override IEnumerable<CardKeyword> CanonicalKeywords => base.CanonicalKeywords.Concat([]);

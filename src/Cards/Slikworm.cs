@@ -19,8 +19,8 @@ public class Slikworm() : AbstractLMCard(
     type: CardType.Skill,
     rarity: CardRarity.Common,
     target: TargetType.Self,
-    IsTransform: true,
-    IsForge: true
+    showInCardLibrary: true,
+    autoAdd: true
 )
 {
     protected override HashSet<CardTag> CanonicalTags => [LMCardTags.Create];

@@ -21,8 +21,8 @@ public class Soil() : AbstractLMCard(
     type: CardType.Skill,
     rarity: CardRarity.Uncommon,
     target: TargetType.None,
-    IsTransform: true,
-    IsForge: true
+    showInCardLibrary: true,
+    autoAdd: true
 )
 {
     protected override HashSet<CardTag> CanonicalTags => [LMCardTags.Group];

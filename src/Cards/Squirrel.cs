@@ -21,8 +21,8 @@ public class Squirrel() : AbstractLMCard(
     type: CardType.Attack,
     rarity: CardRarity.Rare,
     target: TargetType.AnyEnemy,
-    IsTransform: true,
-    IsForge: true
+    showInCardLibrary: true,
+    autoAdd: true
 )
 {
     protected override HashSet<CardTag> CanonicalTags => [LMCardTags.Create];

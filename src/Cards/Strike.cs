@@ -15,8 +15,8 @@ public class Strike() : AbstractLMCard(
     type: CardType.Attack,
     rarity: CardRarity.Basic,
     target: TargetType.AnyEnemy,
-    IsTransform: true,
-    IsForge: true
+    showInCardLibrary: true,
+    autoAdd: true
 )
 {
     protected override HashSet<CardTag> CanonicalTags => [CardTag.Strike];

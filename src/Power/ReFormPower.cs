@@ -1,0 +1,12 @@
+using MegaCrit.Sts2.Core.Entities.Powers;
+
+namespace lifemastermod.Scripts.Power;
+
+/// <summary>
+/// Multi stacking; this class adds no behaviour of its own.
+/// </summary>
+public class ReFormPower : AbstractLMPower
+{
+    public override PowerType Type => PowerType.Buff;
+    public override PowerStackType StackType => PowerStackType.Multi;
+}

@@ -1,0 +1,29 @@
+// Stand-in of BaseLib: mod configs and their registry.
+using System.Reflection;
+
+namespace BaseLib.Config;
+
+/// <summary>Exposes the subclass's public static properties as named settings.</summary>
+public abstract class SimpleModConfig
+{
+    private IEnumerable<PropertyInfo> Properties =>
+        GetType().GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.CanRead && p.CanWrite);
+
+    public IEnumerable<string> SettingNames => Properties.Select(p => p.Name);
+
+    public object? GetSetting(string name) => Property(name).GetValue(null);
+
+    public void SetSetting(string name, object? value) => Property(name).SetValue(null, value);
+
+    private PropertyInfo Property(string name) =>
+        Properties.FirstOrDefault(p => p.Name == name) ?? throw new KeyNotFoundException($"no setting named {name}");
+}
+
+public static class ModConfigRegistry
+{
+    private static readonly Dictionary<string, SimpleModConfig> Configs = new();
+
+    public static void Register(string modId, SimpleModConfig config) => Configs[modId] = config;
+
+    public static SimpleModConfig? Get(string modId) => Configs.GetValueOrDefault(modId);
+}

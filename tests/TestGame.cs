@@ -1,0 +1,102 @@
+// Drives the mod as the host game does: the mod loaded through its [ModInitializer], a run started with
+// LMCharacter, a combat entered against a stand-in monster, cards put in piles and played through the play flow.
+using lifemastermod.Scripts;
+using lifemastermod.Scripts.Characters;
+using MegaCrit.Sts2.Core.CardSelection;
+using MegaCrit.Sts2.Core.Combat;
+using MegaCrit.Sts2.Core.Commands;
+using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.Entities.Creatures;
+using MegaCrit.Sts2.Core.Entities.Players;
+using MegaCrit.Sts2.Core.Modding;
+using MegaCrit.Sts2.Core.Models;
+using MegaCrit.Sts2.Core.Runs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace lifemastermod.Tests;
+
+public sealed class TestGame
+{
+    private TestGame(RunState run, Creature monster)
+    {
+        Run = run;
+        Monster = monster;
+    }
+
+    public RunState Run { get; }
+
+    public Player Player => Run.Players[0];
+
+    public Creature Monster { get; }
+
+    public PlayerCombatState State => Player.PlayerCombatState!;
+
+    public CombatState Combat => State.CombatState;
+
+    /// <summary>The options each choice offered, in order.</summary>
+    public List<IReadOnlyList<CardModel>> Offers { get; } = new();
+
+    /// <summary>How choices are answered; by default as many offered cards as allowed, in order.</summary>
+    public Func<IReadOnlyList<CardModel>, CardSelectorPrefs, IEnumerable<CardModel>> Pick { get; set; } =
+        (options, prefs) => options.Take(prefs.MaxSelect);
+
+    public static void LoadMod() => ModManager.LoadMod(typeof(Entry).Assembly);
+
+    /// <summary>A run with LMCharacter (and more players when asked), in a combat against one monster.</summary>
+    public static async Task<TestGame> Start(int seed = 1, int monsterHp = 999, int players = 1)
+    {
+        LoadMod();
+        var characters = Enumerable.Range(0, players).Select(_ => (CharacterModel)ModelDb.Character<LMCharacter>());
+        RunState run = RunManager.Instance.StartRun(characters, seed);
+        var game = new TestGame(run, new Creature("Dummy", monsterHp));
+        CardSelectCmd.Selector = (options, prefs) =>
+        {
+            game.Offers.Add(options);
+            return game.Pick(options, prefs);
+        };
+        await CombatManager.Instance.StartCombat(run, [game.Monster]);
+        return game;
+    }
+
+    /// <summary>Empties hand, draw and discard into the exhaust pile, so a test starts from known piles.</summary>
+    public async Task ClearPiles()
+    {
+        foreach (CardModel card in State.Hand.Cards.Concat(State.DrawPile.Cards).Concat(State.DiscardPile.Cards).ToList())
+            await CardPileCmd.Add(card, PileType.Exhaust);
+    }
+
+    /// <summary>A new combat card of type T put into a pile as the game adds generated cards.</summary>
+    public async Task<CardModel> Add<T>(PileType pile = PileType.Hand, Player? owner = null) where T : CardModel
+    {
+        owner ??= Player;
+        CardModel card = Combat.CreateCard<T>(owner);
+        await CardPileCmd.AddGeneratedCardToCombat(card, pile, owner);
+        return card;
+    }
+
+    public async Task<List<CardModel>> AddMany<T>(int count, PileType pile) where T : CardModel
+    {
+        var cards = new List<CardModel>();
+        for (int i = 0; i < count; i++) cards.Add(await Add<T>(pile));
+        return cards;
+    }
+
+    /// <summary>Plays a card from the hand through the play flow, with energy enough for it.</summary>
+    public async Task Play(CardModel card, Creature? target = null)
+    {
+        await PlayerCmd.GainEnergy(10, card.Owner!);
+        Assert.True(await CombatManager.Instance.PlayCard(card, target), $"{card.Id.Entry} could not be played");
+    }
+
+    /// <summary>Puts a card of type T in hand and plays it at the monster.</summary>
+    public async Task<CardModel> Play<T>() where T : CardModel
+    {
+        CardModel card = await Add<T>();
+        await Play(card, Monster);
+        return card;
+    }
+
+    public static int Count<T>(IEnumerable<CardModel> cards) => cards.Count(c => c is T);
+}
