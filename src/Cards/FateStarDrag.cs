@@ -93,9 +93,9 @@ public class FateStarDrag() : AbstractLMCard(
                         // Capped at what is available; with 2 valid cards and "Dr" at 3, both are
                         // returned.
                         int actualCount = Math.Min(amountToMove, validCards.Count);
-                        // The key selector returns the same RNG object for every card, so this
-                        // ordering may not shuffle the cards.
-                        List<CardModel> cardsToRetrieve = validCards.OrderBy(_ => Owner.RunState.Rng.CombatCardGeneration).Take(actualCount).ToList();
+                        // Each card gets its own key drawn from the run's RNG, so the ordering
+                        // shuffles the cards.
+                        List<CardModel> cardsToRetrieve = validCards.OrderBy(_ => Owner.RunState.Rng.CombatCardGeneration.NextInt(int.MaxValue)).Take(actualCount).ToList();
                         foreach (CardModel item in cardsToRetrieve)
                         {
                             await CardPileCmd.Add(item, PileType.Hand, CardPilePosition.Top);

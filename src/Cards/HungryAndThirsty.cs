@@ -38,10 +38,10 @@ public class HungryAndThirsty : AbstractLMCard
             // Takes no more than the pile holds, so 3 wanted from 2 valid cards gives 2.
             var actualCount = Math.Min(amountToMove, validCards.Count);
 
-            // Sorting by the combat card generation RNG gives a random pick that follows the run's
-            // seed.
+            // Sorting by a value drawn from the combat card generation RNG for each card gives a
+            // random pick that follows the run's seed.
             var cardsToRetrieve = (from _ in validCards
-                orderby Owner.RunState.Rng.CombatCardGeneration
+                orderby Owner.RunState.Rng.CombatCardGeneration.NextInt(int.MaxValue)
                 select _).Take(actualCount).ToList();
 
             // Moved one at a time, each awaited, in the shuffled order.

@@ -53,10 +53,10 @@ public class Rehearsal : AbstractLMCard
             // The count is clamped to the cards available. For example, with HT 2 and one Group
             // card, one card moves.
             var actualCount = Math.Min(amountToMove, validCards.Count);
-            // The sort key is the same for every card, so this ordering does not shuffle. Take
-            // keeps the pile order.
+            // Each card gets its own key drawn from the run's RNG, so the ordering shuffles them and
+            // Take keeps a random pick.
             var cardsToRetrieve = validCards
-                .OrderBy(_ => base.Owner.RunState.Rng.CombatCardGeneration)
+                .OrderBy(_ => base.Owner.RunState.Rng.CombatCardGeneration.NextInt(int.MaxValue))
                 .Take(actualCount)
                 .ToList();
 

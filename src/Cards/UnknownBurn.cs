@@ -43,7 +43,7 @@ public class UnknownBurn() : AbstractLMCard(1, CardType.Skill, CardRarity.Uncomm
             // one card.
             int actualCount = Math.Min(amountToMove, validCards.Count);
             var cardsToRetrieve = validCards
-                .OrderBy(_ => Owner.RunState.Rng.CombatCardGeneration)
+                .OrderBy(_ => Owner.RunState.Rng.CombatCardGeneration.NextInt(int.MaxValue))
                 .Take(actualCount)
                 .ToList();
 

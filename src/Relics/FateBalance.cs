@@ -53,8 +53,8 @@ public class FateBalance : AbstractLMRelic
             await CardCmd.Discard(choiceContext, cards);
 
             List<CardModel> list = CardFactory.GetForCombat(Owner, Owner.Character.CardPool.GetUnlockedCards(Owner.UnlockState, Owner.RunState.CardMultiplayerConstraint), exhaustCount, Owner.RunState.Rng.CombatCardGeneration).ToList();
-            // The upgrade is applied to the discarded cards, not to the generated list.
-            CardCmd.Upgrade(cards);
+            // The generated cards are upgraded before they go to the hand.
+            CardCmd.Upgrade(list);
 
             await CardPileCmd.AddGeneratedCardsToCombat(list, PileType.Hand, Owner);
         }
