@@ -110,6 +110,15 @@ namespace MegaCrit.Sts2.Core.Entities.Players
 
         public List<RelicModel> Relics { get; } = new();
 
+        /// <summary>Gives the player a relic: a copy of the canonical one, owned by the player.</summary>
+        public RelicModel ObtainRelic(RelicModel canonical)
+        {
+            RelicModel relic = canonical.ToMutable();
+            relic.Owner = this;
+            Relics.Add(relic);
+            return relic;
+        }
+
         public List<PotionModel> Potions { get; } = new();
 
         public int MaxPotionSlots { get; set; } = 3;
