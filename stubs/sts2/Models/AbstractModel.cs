@@ -24,7 +24,7 @@ public abstract class AbstractModel
     public bool IsMutable { get; private set; }
 
     /// <summary>A copy of this model for use in a run or combat.</summary>
-    public AbstractModel MutableCopy()
+    internal AbstractModel MutableCopy()
     {
         AbstractModel copy = (AbstractModel)MemberwiseClone();
         copy.IsMutable = true;

@@ -62,12 +62,7 @@ namespace MegaCrit.Sts2.Core.Runs
                 {
                     player.Deck.Insert(run.CreateCard(canonical, player), CardPilePosition.Bottom, run.Rng.Shuffle);
                 }
-                foreach (RelicModel canonical in character.StartingRelics)
-                {
-                    RelicModel relic = canonical.ToMutable();
-                    relic.Owner = player;
-                    player.Relics.Add(relic);
-                }
+                foreach (RelicModel canonical in character.StartingRelics) player.ObtainRelic(canonical);
                 run.AddPlayer(player);
             }
             LocalContext.NetId = run.Players[0].NetId;
