@@ -19,17 +19,19 @@ namespace lifemastermod.Tests;
 
 public sealed class TestGame
 {
-    private TestGame(RunState run, Creature monster)
+    private TestGame(RunState run, IReadOnlyList<Creature> monsters)
     {
         Run = run;
-        Monster = monster;
+        Monsters = monsters;
     }
 
     public RunState Run { get; }
 
     public Player Player => Run.Players[0];
 
-    public Creature Monster { get; }
+    public IReadOnlyList<Creature> Monsters { get; }
+
+    public Creature Monster => Monsters[0];
 
     public PlayerCombatState State => Player.PlayerCombatState!;
 
@@ -44,19 +46,25 @@ public sealed class TestGame
 
     public static void LoadMod() => ModManager.LoadMod(typeof(Entry).Assembly);
 
-    /// <summary>A run with LMCharacter (and more players when asked), in a combat against one monster.</summary>
-    public static async Task<TestGame> Start(int seed = 1, int monsterHp = 999, int players = 1)
+    /// <summary>
+    /// A run with LMCharacter (and more players when asked), the given cards added to the first player's deck,
+    /// in a combat against one monster or more.
+    /// </summary>
+    public static async Task<TestGame> Start(int seed = 1, int monsterHp = 999, int players = 1, int monsters = 1,
+        IEnumerable<CardModel>? deck = null)
     {
         LoadMod();
         var characters = Enumerable.Range(0, players).Select(_ => (CharacterModel)ModelDb.Character<LMCharacter>());
         RunState run = RunManager.Instance.StartRun(characters, seed);
-        var game = new TestGame(run, new Creature("Dummy", monsterHp));
+        foreach (CardModel canonical in deck ?? [])
+            await CardPileCmd.Add(run.CreateCard(canonical, run.Players[0]), PileType.Deck);
+        var game = new TestGame(run, Enumerable.Range(0, monsters).Select(i => new Creature($"Dummy{i}", monsterHp)).ToList());
         CardSelectCmd.Selector = (options, prefs) =>
         {
             game.Offers.Add(options);
             return game.Pick(options, prefs);
         };
-        await CombatManager.Instance.StartCombat(run, [game.Monster]);
+        await CombatManager.Instance.StartCombat(run, game.Monsters);
         return game;
     }
 
