@@ -173,7 +173,7 @@ public class GroupCardTests
     }
 
     [Fact]
-    public async Task LightCatHitsForSixPerLiveCopyAndDrawsOneAtThree()
+    public async Task LightCatHitsForSixPerOtherLiveCopyAndDrawsOneAtThree()
     {
         TestGame game = await Cleared();
         await game.AddMany<Strike>(2, PileType.Draw);
@@ -182,7 +182,7 @@ public class GroupCardTests
 
         await game.Play<LightCat>();
 
-        Assert.Equal(999 - 3 * 6, game.Monster.CurrentHp);
+        Assert.Equal(999 - 2 * 6, game.Monster.CurrentHp);
         AllIn(PileType.Exhaust, copies);
         Assert.IsType<Strike>(Assert.Single(game.State.Hand.Cards));
     }

@@ -31,7 +31,7 @@ public class LightCat() : AbstractLMCard(
         new DamageVar(6m, ValueProp.Move),
         new DynamicVar("LDAmount", 3m),
         new DynamicVar("Dr", 1m),
-        new CalculationBaseVar(1m),
+        new CalculationBaseVar(0m),
         new CalculationExtraVar(1m),
         new CalculatedVar("CalculatedHits").WithMultiplier(static (card, _) =>
             GetCountOfOtherSameNameCards(card))
