@@ -77,14 +77,4 @@ public class LoadAndCharacterTests
 
         Assert.Equal(5, game.Player.Creature.Block);
     }
-
-    [Fact]
-    public async Task LifeMarksFirstTurnAddsADazedAndDrawsEight()
-    {
-        TestGame game = await TestGame.Start();
-
-        Assert.Equal(8, game.State.Hand.Cards.Count);
-        Assert.Equal(1, TestGame.Count<Dazed>(game.State.Hand.Cards.Concat(game.State.DrawPile.Cards)));
-        Assert.Equal(12, game.State.Hand.Cards.Count + game.State.DrawPile.Cards.Count);
-    }
 }

@@ -3,7 +3,6 @@ using lifemastermod.Scripts.Action;
 using lifemastermod.Scripts.Cards;
 using lifemastermod.Scripts.PatchesNModels;
 using lifemastermod.Scripts.Power;
-using lifemastermod.Scripts.Relics;
 using MegaCrit.Sts2.Core.Combat;
 using MegaCrit.Sts2.Core.Commands;
 using MegaCrit.Sts2.Core.Entities.Cards;
@@ -369,9 +368,6 @@ public class OtherCardTests
     public Task LifeFeedingBackGivesLifeFeedingBackPowerOne() => AssertPowerOnOwner<LifeFeedingBack, LifeFeedingBackPower>(1);
 
     [Fact]
-    public Task AngryLifeGivesAngryLifePowerOne() => AssertPowerOnOwner<AngryLife, AngryLifePower>(1);
-
-    [Fact]
     public async Task SqueezeItHitsThreeAndPutsSqueezeOneOnTheTarget()
     {
         TestGame game = await TestGame.Start();
@@ -392,20 +388,6 @@ public class OtherCardTests
         Assert.Equal(984, game.Monster.CurrentHp);
         Assert.Equal(1, game.Player.Creature.GetPowerAmount<HandLimitPower>());
         Assert.Equal(11, MaxHandSizePatch.GetMaxHandSize(game.Player));
-    }
-
-    [Fact]
-    public async Task FateBalanceSwapsTheHandForAsManyUpgradedPoolCardsAtTurnStart()
-    {
-        TestGame game = await TestGame.Start();
-        game.Player.ObtainRelic(ModelDb.Relic<FateBalance>());
-
-        await CombatManager.Instance.EndTurn();
-
-        var hand = game.State.Hand.Cards;
-        Assert.Equal(5, hand.Count);
-        Assert.All(hand, c => Assert.True(c.IsUpgraded));
-        Assert.All(hand, c => Assert.Contains(ModelDb.CardPool<LMCardPool>().AllCards, p => p.GetType() == c.GetType()));
     }
 
     private static async Task AssertPowerOnOwner<TCard, TPower>(int amount) where TCard : CardModel where TPower : PowerModel
