@@ -4,7 +4,6 @@ using lifemastermod.Scripts.Power;
 using MegaCrit.Sts2.Core.Combat;
 using MegaCrit.Sts2.Core.Commands;
 using MegaCrit.Sts2.Core.Entities.Cards;
-using MegaCrit.Sts2.Core.GameActions.Multiplayer;
 using MegaCrit.Sts2.Core.Models;
 using MegaCrit.Sts2.Core.Models.Cards;
 using MegaCrit.Sts2.Core.Models.Powers;
@@ -14,17 +13,7 @@ namespace lifemastermod.Tests;
 
 public class GroupCardTests
 {
-    private static async Task<TestGame> Cleared()
-    {
-        TestGame game = await TestGame.Start();
-        await game.ClearPiles();
-        return game;
-    }
-
-    private static HookPlayerChoiceContext Context(TestGame game) =>
-        new(game.Player, game.Player.NetId, GameActionType.Combat);
-
-    private static Task Draw(TestGame game, int count = 1) => CardPileCmd.Draw(Context(game), count, game.Player);
+    private static Task Draw(TestGame game, int count = 1) => CardPileCmd.Draw(game.Context, count, game.Player);
 
     private static void AllIn(PileType pile, IEnumerable<CardModel> cards) =>
         Assert.All(cards, c => Assert.Equal(pile, c.Pile?.Type));
@@ -53,7 +42,7 @@ public class GroupCardTests
     [InlineData(typeof(PoisonElf), PileType.Discard)]
     public async Task DrawingAGroupCardPutsOneCloneOfItInItsPile(Type type, PileType pile)
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Strike>(2, PileType.Draw);
         CardModel card = game.Combat.CreateCard((CardModel)ModelDb.Get(type), game.Player);
         await CardPileCmd.AddGeneratedCardToCombat(card, PileType.Draw, game.Player, CardPilePosition.Top);
@@ -67,7 +56,7 @@ public class GroupCardTests
     [Fact]
     public async Task MimicLifeBlocksFourAndPlatesOnePerCopyExhaustedAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         var copies = new[]
         {
             await game.Add<MimicLife>(), await game.Add<MimicLife>(PileType.Draw), await game.Add<MimicLife>(PileType.Discard),
@@ -83,7 +72,7 @@ public class GroupCardTests
     [Fact]
     public async Task BeeDealsSevenAndDrawsOnePerCopyExhaustedAtTwo()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Strike>(3, PileType.Draw);
         var copies = await game.AddMany<Bee>(2, PileType.Discard);
 
@@ -97,7 +86,7 @@ public class GroupCardTests
     [Fact]
     public async Task CheetahDealsSixDrawsTwoAndTwoMoreAtSixCopies()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Strike>(8, PileType.Draw);
 
         CardModel first = await game.Play<Cheetah>();
@@ -113,7 +102,7 @@ public class GroupCardTests
     [Fact]
     public async Task DandelionGivesOneEnergyOnItsFirstArrivalInDiscardAndItsCloneGivesOneAgain()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         CardModel dandelion = await game.Add<Dandelion>();
         int energy = game.State.Energy;
 
@@ -133,7 +122,7 @@ public class GroupCardTests
     [Fact]
     public async Task AnUpgradedDandelionClonesItselfTwiceUpgraded()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         CardModel dandelion = game.Combat.CreateCard<Dandelion>(game.Player);
         CardCmd.Upgrade(dandelion);
         await CardPileCmd.AddGeneratedCardToCombat(dandelion, PileType.Draw, game.Player);
@@ -149,7 +138,7 @@ public class GroupCardTests
     [Fact]
     public async Task FireElfGivesOneStrengthAndOneMorePerCopyExhaustedAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
 
         await game.Play<FireElf>();
         Assert.Equal(1, game.Player.Creature.GetPowerAmount<StrengthPower>());
@@ -163,7 +152,7 @@ public class GroupCardTests
     [Fact]
     public async Task WaterElfGivesOneDexterityAndOneMorePerCopyExhaustedAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         var copies = await game.AddMany<WaterElf>(2, PileType.Discard);
 
         await game.Play<WaterElf>();
@@ -175,7 +164,7 @@ public class GroupCardTests
     [Fact]
     public async Task LightCatHitsForSixPerOtherLiveCopyAndDrawsOneAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Strike>(2, PileType.Draw);
         await game.Add<LightCat>(PileType.Exhaust);
         var copies = new[] { await game.Add<LightCat>(), await game.Add<LightCat>(PileType.Discard) };
@@ -190,7 +179,7 @@ public class GroupCardTests
     [Fact]
     public async Task LiquidLifeTriesOnePotionPerCopyExhaustedAtTwoAndExhausts()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         var copies = await game.AddMany<LiquidLife>(2, PileType.Discard);
 
         CardModel played = await game.Play<LiquidLife>();
@@ -202,7 +191,7 @@ public class GroupCardTests
     [Fact]
     public async Task PandaDealsSixAndPlatesTheDamageDealtAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Panda>(2, PileType.Discard);
 
         await game.Play<Panda>();
@@ -214,7 +203,7 @@ public class GroupCardTests
     [Fact]
     public async Task SardineHitsForThreeEachTimeItEntersOrLeavesDiscardAndSetsUpStrikesAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         var copies = await game.AddMany<Sardine>(2, PileType.Draw);
 
         await game.Play<Sardine>();
@@ -229,7 +218,7 @@ public class GroupCardTests
     [Fact]
     public async Task ShadowBirdDealsSixAndPutsVulnerableThreeOnTheTargetAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<ShadowBird>(2, PileType.Discard);
 
         await game.Play<ShadowBird>();
@@ -241,7 +230,7 @@ public class GroupCardTests
     [Fact]
     public async Task SoilPutsTwoRandomLdCardsPerCopyInTheDrawPileAtTwo()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         CardModel copy = await game.Add<Soil>(PileType.Discard);
 
         await game.Play<Soil>();
@@ -255,7 +244,7 @@ public class GroupCardTests
     [Fact]
     public async Task TentaclesHitsThreeTwiceLowersStrengthByTwoAndGivesAMicShadowAtSeven()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Tentacles>(6, PileType.Discard);
 
         await game.Play<Tentacles>();
@@ -268,7 +257,7 @@ public class GroupCardTests
     [Fact]
     public async Task MicShadowHitsForNinePerTentaclesInCombat()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.Add<Tentacles>(PileType.Discard);
         await game.Add<Tentacles>(PileType.Exhaust);
 
@@ -280,7 +269,7 @@ public class GroupCardTests
     [Fact]
     public async Task ThunderMonsterHitsAllForFiveAndGivesShadowStepAtFour()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<ThunderMonster>(3, PileType.Discard);
 
         await game.Play<ThunderMonster>();
@@ -292,7 +281,7 @@ public class GroupCardTests
     [Fact]
     public async Task VortexPutsPiercingWailThreeAndWeakOnePerCopyOnEachEnemyAtTwo()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Vortex>(2, PileType.Discard);
 
         await game.Play<Vortex>();
@@ -304,7 +293,7 @@ public class GroupCardTests
     [Fact]
     public async Task WindBirdGivesTenDrawsNextTurnAtFiveAndDrawsOneOnArrivingInDiscard()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Strike>(3, PileType.Draw);
         var copies = await game.AddMany<WindBird>(4, PileType.Draw);
 
@@ -318,7 +307,7 @@ public class GroupCardTests
     [Fact]
     public async Task TimeCocoonPutsTimeCocoonTwoPerCopyOnTheTargetAtTwo()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.Add<TimeCocoon>();
         await game.Add<TimeCocoon>(PileType.Discard);
 
@@ -330,7 +319,7 @@ public class GroupCardTests
     [Fact]
     public async Task TimeDragonGivesDragonPowerOneAtThree()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         var copies = await game.AddMany<TimeDragon>(2, PileType.Discard);
 
         await game.Play<TimeDragon>();
@@ -342,7 +331,7 @@ public class GroupCardTests
     [Fact]
     public async Task TurtleBlocksFourAndExhaustsTheStatusCardsInHandAtTwo()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         CardModel dazed = await game.Add<Dazed>();
         CardModel strike = await game.Add<Strike>();
         await game.Add<Turtle>(PileType.Draw);
@@ -360,7 +349,7 @@ public class GroupCardTests
         var reTypes = LMList.GetREList().Select(c => c.GetType()).ToList();
         foreach (bool upgraded in new[] { false, true })
         {
-            TestGame game = await Cleared();
+            TestGame game = await TestGame.StartCleared();
             await game.AddMany<VoidSeed>(3, PileType.Discard);
             CardModel seed = await game.Add<VoidSeed>();
             if (upgraded) CardCmd.Upgrade(seed);
@@ -376,7 +365,7 @@ public class GroupCardTests
     [Fact]
     public async Task PoisonElfDealsSixRedrawsFiveAndKillsItsOwnerAtFour()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         await game.AddMany<Strike>(7, PileType.Draw);
         var defends = await game.AddMany<Defend>(2, PileType.Hand);
 
@@ -409,7 +398,7 @@ public class GroupCardTests
     [Fact]
     public async Task BelowTheNeededTotalNothingIsExhaustedAndCopiesInExhaustDoNotCount()
     {
-        TestGame game = await Cleared();
+        TestGame game = await TestGame.StartCleared();
         CardModel inDraw = await game.Add<MimicLife>(PileType.Draw);
         await game.Add<MimicLife>(PileType.Exhaust);
 
@@ -425,8 +414,8 @@ public class GroupCardTests
     [Fact]
     public async Task UnderRestPowerNothingIsExhaustedOrCounted()
     {
-        TestGame game = await Cleared();
-        await PowerCmd.Apply<RestPower>(Context(game), game.Player.Creature, 1, game.Player.Creature, null);
+        TestGame game = await TestGame.StartCleared();
+        await PowerCmd.Apply<RestPower>(game.Context, game.Player.Creature, 1, game.Player.Creature, null);
         var copies = await game.AddMany<MimicLife>(3, PileType.Discard);
 
         await game.Play<MimicLife>();
@@ -438,8 +427,8 @@ public class GroupCardTests
     [Fact]
     public async Task UnderDragonPowerTheCountComesBackAndTheCopiesStay()
     {
-        TestGame game = await Cleared();
-        await PowerCmd.Apply<DragonPower>(Context(game), game.Player.Creature, 1, game.Player.Creature, null);
+        TestGame game = await TestGame.StartCleared();
+        await PowerCmd.Apply<DragonPower>(game.Context, game.Player.Creature, 1, game.Player.Creature, null);
         var copies = await game.AddMany<MimicLife>(3, PileType.Discard);
 
         await game.Play<MimicLife>();

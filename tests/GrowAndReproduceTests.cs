@@ -4,7 +4,6 @@ using MegaCrit.Sts2.Core.CardSelection;
 using MegaCrit.Sts2.Core.Commands;
 using MegaCrit.Sts2.Core.Entities.Cards;
 using MegaCrit.Sts2.Core.Entities.Players;
-using MegaCrit.Sts2.Core.GameActions.Multiplayer;
 using MegaCrit.Sts2.Core.Models;
 using MegaCrit.Sts2.Core.Models.Cards;
 using MegaCrit.Sts2.Core.Models.Powers;
@@ -14,13 +13,6 @@ namespace lifemastermod.Tests;
 
 public class GrowAndReproduceTests
 {
-    private static async Task<TestGame> StartClear()
-    {
-        TestGame game = await TestGame.Start();
-        await game.ClearPiles();
-        return game;
-    }
-
     private static List<CardSelectorPrefs> RecordPrefs(TestGame game)
     {
         var prefs = new List<CardSelectorPrefs>();
@@ -31,9 +23,6 @@ public class GrowAndReproduceTests
         };
         return prefs;
     }
-
-    private static PlayerChoiceContext Context(TestGame game) =>
-        new HookPlayerChoiceContext(game.Player, game.Player.NetId, GameActionType.Combat);
 
     /// <summary>Group/Create cards of different types put in the discard pile.</summary>
     private static async Task<List<CardModel>> Candidates(TestGame game, int count)
@@ -76,7 +65,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task PointAdjustRunsTheChosenOption()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel throns = await game.Add<Throns>(PileType.Draw);
         List<CardModel> before = await Candidates(game, 3);
         Type choice = typeof(PointAdjustG);
@@ -100,7 +89,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task PointAdjustRReproducesTwo()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel throns = await game.Add<Throns>(PileType.Draw);
 
         await game.Play<PointAdjustR>();
@@ -111,7 +100,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task PointAdjustGGrowsTwo()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         List<CardModel> before = await Candidates(game, 3);
         var prefs = RecordPrefs(game);
 
@@ -124,7 +113,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task ChildBirthWeakensItsOwnerAndGrowsFour()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         List<CardModel> before = await Candidates(game, 5);
         var prefs = RecordPrefs(game);
 
@@ -138,7 +127,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task ClearDrinkDealsTwentySixAndGrowsNinetyNine()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         List<CardModel> before = await Candidates(game, 5);
         var prefs = RecordPrefs(game);
 
@@ -152,7 +141,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task LifeDrawDebuffsTheTargetAndGrowsThree()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         List<CardModel> before = await Candidates(game, 4);
         var prefs = RecordPrefs(game);
 
@@ -167,7 +156,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task SeaLoveBlocksThreeTimesWeakensAndGrowsThree()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         List<CardModel> before = await Candidates(game, 4);
         var prefs = RecordPrefs(game);
 
@@ -182,7 +171,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task InspirationMushroomGrowsThreeAndGivesRest()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         List<CardModel> before = await Candidates(game, 4);
         var prefs = RecordPrefs(game);
 
@@ -196,7 +185,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task AllGrowGivesAllGrowPower()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
 
         await game.Play<AllGrow>();
 
@@ -206,7 +195,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task LoveStrikeDealsSixAndReproducesTwo()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel throns = await game.Add<Throns>(PileType.Draw);
 
         await game.Play<LoveStrike>();
@@ -218,7 +207,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task SkyLoveHitsThreeTimesMakesVulnerableAndReproducesTwo()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel throns = await game.Add<Throns>(PileType.Draw);
 
         await game.Play<SkyLove>();
@@ -231,7 +220,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task ProsperousCrownReproducesOneThenGivesItsPower()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel throns = await game.Add<Throns>(PileType.Draw);
 
         await game.Play<ProsperousCrown>();
@@ -244,7 +233,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task MicFateGivesMicFatePower()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
 
         await game.Play<MicFate>();
 
@@ -254,7 +243,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task LifeSymphonyGivesTwoLifeSymphonyPower()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
 
         await game.Play<LifeSymphony>();
 
@@ -264,7 +253,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task GrowNeedsTwoGroupOrCreateCandidates()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         List<CardModel> before = await Candidates(game, 1);
         before.Add(await game.Add<Strike>(PileType.Discard));
         before.Add(await game.Add<Defend>(PileType.Discard));
@@ -285,7 +274,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task GrowNeverOffersPoisonElf()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel elf = await game.Add<PoisonElf>(PileType.Discard);
         CardModel throns = await game.Add<Throns>(PileType.Discard);
 
@@ -293,7 +282,7 @@ public class GrowAndReproduceTests
 
         Assert.Empty(game.Offers);
 
-        await PowerCmd.Apply<AllGrowPower>(Context(game), game.Player.Creature, 1, game.Player.Creature, null);
+        await PowerCmd.Apply<AllGrowPower>(game.Context, game.Player.Creature, 1, game.Player.Creature, null);
         CardModel strike = await game.Add<Strike>(PileType.Discard);
         await game.Play<PointAdjustG>();
 
@@ -304,7 +293,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task AllGrowPowerOffersEveryDiscardedCard()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel strike = await game.Add<Strike>(PileType.Discard);
         CardModel defend = await game.Add<Defend>(PileType.Discard);
         CardModel dazed = await game.Add<Dazed>(PileType.Discard);
@@ -313,7 +302,7 @@ public class GrowAndReproduceTests
 
         Assert.Empty(game.Offers);
 
-        await PowerCmd.Apply<AllGrowPower>(Context(game), game.Player.Creature, 1, game.Player.Creature, null);
+        await PowerCmd.Apply<AllGrowPower>(game.Context, game.Player.Creature, 1, game.Player.Creature, null);
         game.Pick = (options, prefs) => [strike, dazed];
         await game.Play<PointAdjustG>();
 
@@ -327,7 +316,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task GrowCopiesTakeTheTemplatesUpgradeOnly()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel source = await game.Add<Throns>(PileType.Discard);
         CardCmd.Upgrade(source);
         await game.Add<Ending>(PileType.Discard);
@@ -352,7 +341,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task ReActionWithNothingToPickDoesNothing()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         await game.Add<Strike>(PileType.Draw);
         await game.Add<Defend>(PileType.Draw);
 
@@ -373,10 +362,10 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task MicFatePowerOffersEveryDrawPileCard()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel strike = await game.Add<Strike>(PileType.Draw);
         CardModel throns = await game.Add<Throns>(PileType.Draw);
-        await PowerCmd.Apply<MicFatePower>(Context(game), game.Player.Creature, 1, game.Player.Creature, null);
+        await PowerCmd.Apply<MicFatePower>(game.Context, game.Player.Creature, 1, game.Player.Creature, null);
 
         await game.Play<PointAdjustR>();
 
@@ -387,7 +376,7 @@ public class GrowAndReproduceTests
     [Fact]
     public async Task ProsperousCrownPowerPutsClonesInHandInsteadOfNightmare()
     {
-        TestGame game = await StartClear();
+        TestGame game = await TestGame.StartCleared();
         CardModel throns = await game.Add<Throns>(PileType.Draw);
         CardCmd.Upgrade(throns);
 
@@ -396,7 +385,7 @@ public class GrowAndReproduceTests
         AssertNightmare(game, 2, throns);
         Assert.Empty(game.State.Hand.Cards);
 
-        await PowerCmd.Apply<ProsperousCrownPower>(Context(game), game.Player.Creature, 1, game.Player.Creature, null);
+        await PowerCmd.Apply<ProsperousCrownPower>(game.Context, game.Player.Creature, 1, game.Player.Creature, null);
         await game.Play<LoveStrike>();
 
         var hand = game.State.Hand.Cards;

@@ -221,7 +221,7 @@ public class OtherCardTests
         await game.Play<ReShapeHand>();
 
         Assert.Equal(992, game.Monster.CurrentHp);
-        Assert.Equal(["Strike", "Strike", "Strike"], Names(game.Offers.Single()));
+        Assert.Equal(["Strike", "Strike", "Strike"], TestGame.Names(game.Offers.Single()));
         Assert.Equal(["Strike", "Strike"], Names(game.State.DrawPile));
         Assert.Equal(["Dazed", "ReShapeHand", "Strike"], Names(game.State.DiscardPile).Order());
     }
@@ -407,7 +407,7 @@ public class OtherCardTests
         return Enumerable.Range(0, pool.Count).Where(i => pool[i].Pile != game.State.ExhaustPile).ToList();
     }
 
-    private static IEnumerable<string> Names(CardPile pile) => Names(pile.Cards);
+    private static IEnumerable<string> Names(CardPile pile) => TestGame.Names(pile.Cards);
 
-    private static IEnumerable<string> Names(IEnumerable<CardModel> cards) => cards.Select(c => c.Id.Entry);
+
 }

@@ -10,7 +10,6 @@ using MegaCrit.Sts2.Core.Commands;
 using MegaCrit.Sts2.Core.Entities.Cards;
 using MegaCrit.Sts2.Core.Entities.Creatures;
 using MegaCrit.Sts2.Core.Entities.Players;
-using MegaCrit.Sts2.Core.GameActions.Multiplayer;
 using MegaCrit.Sts2.Core.Localization.DynamicVars;
 using MegaCrit.Sts2.Core.Models;
 using MegaCrit.Sts2.Core.Models.Cards;
@@ -28,16 +27,11 @@ namespace lifemastermod.Tests
 {
     public class PowersRelicsPatchesTests
     {
-        private static HookPlayerChoiceContext Context(Player player) =>
-            new(player, player.NetId, GameActionType.Combat);
-
         private static Player NewRun<T>() where T : CharacterModel
         {
             TestGame.LoadMod();
             return RunManager.Instance.StartRun([ModelDb.Character<T>()], 1).Players[0];
         }
-
-        private static IEnumerable<string> Names(IEnumerable<CardModel> cards) => cards.Select(c => c.Id.Entry);
 
         [Fact]
         public async Task AngryLifeDrawsOneMoreAfterDrawingAGroupOrCreateAttackOnly()
@@ -50,10 +44,10 @@ namespace lifemastermod.Tests
             await game.Add<IronWood>(PileType.Draw);
             await game.Add<Defend>(PileType.Draw);
 
-            await CardPileCmd.Draw(Context(game.Player), 2, game.Player);
+            await CardPileCmd.Draw(game.Context, 2, game.Player);
 
-            Assert.Equal(["NeverEndMiracle", "Strike", "IronWood"], Names(game.State.Hand.Cards));
-            Assert.Equal(["Defend"], Names(game.State.DrawPile.Cards));
+            Assert.Equal(["NeverEndMiracle", "Strike", "IronWood"], TestGame.Names(game.State.Hand.Cards));
+            Assert.Equal(["Defend"], TestGame.Names(game.State.DrawPile.Cards));
         }
 
         [Fact]
@@ -63,7 +57,7 @@ namespace lifemastermod.Tests
             await game.ClearPiles();
 
             await game.Play<AbyssFlower>();
-            await PowerCmd.Apply<BluePoisonPower>(Context(game.Player), game.Player.Creature, 2, game.Player.Creature, null);
+            await PowerCmd.Apply<BluePoisonPower>(game.Context, game.Player.Creature, 2, game.Player.Creature, null);
             await game.Play<AbyssFlower>();
 
             Assert.Equal(22, game.Monster.GetPowerAmount<PoisonPower>());
@@ -121,8 +115,8 @@ namespace lifemastermod.Tests
 
             await CombatManager.Instance.EndTurn();
 
-            Assert.Equal(["Strike", "Defend"], Names(game.Offers.Last()));
-            Assert.Equal(["AbyssFlower", "Strike", "Defend", "Defend"], Names(game.State.Hand.Cards));
+            Assert.Equal(["Strike", "Defend"], TestGame.Names(game.Offers.Last()));
+            Assert.Equal(["AbyssFlower", "Strike", "Defend", "Defend"], TestGame.Names(game.State.Hand.Cards));
         }
 
         [Fact]
@@ -225,7 +219,7 @@ namespace lifemastermod.Tests
             card.UpdateDynamicVarPreviews();
             Assert.Equal(4, bluePoison.PreviewValue);
 
-            await PowerCmd.Apply<BluePoisonPower>(Context(game.Player), game.Player.Creature, 3, game.Player.Creature, null);
+            await PowerCmd.Apply<BluePoisonPower>(game.Context, game.Player.Creature, 3, game.Player.Creature, null);
             card.UpdateDynamicVarPreviews();
             Assert.Equal(7, bluePoison.PreviewValue);
 

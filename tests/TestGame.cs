@@ -8,6 +8,7 @@ using MegaCrit.Sts2.Core.Commands;
 using MegaCrit.Sts2.Core.Entities.Cards;
 using MegaCrit.Sts2.Core.Entities.Creatures;
 using MegaCrit.Sts2.Core.Entities.Players;
+using MegaCrit.Sts2.Core.GameActions.Multiplayer;
 using MegaCrit.Sts2.Core.Modding;
 using MegaCrit.Sts2.Core.Models;
 using MegaCrit.Sts2.Core.Runs;
@@ -37,6 +38,9 @@ public sealed class TestGame
 
     public CombatState Combat => State.CombatState;
 
+    /// <summary>A choice context for the first player, as the game gives hooks.</summary>
+    public HookPlayerChoiceContext Context => new(Player, Player.NetId, GameActionType.Combat);
+
     /// <summary>The options each choice offered, in order.</summary>
     public List<IReadOnlyList<CardModel>> Offers { get; } = new();
 
@@ -65,6 +69,14 @@ public sealed class TestGame
             return game.Pick(options, prefs);
         };
         await CombatManager.Instance.StartCombat(run, game.Monsters);
+        return game;
+    }
+
+    /// <summary>A started combat whose hand, draw and discard piles are empty.</summary>
+    public static async Task<TestGame> StartCleared()
+    {
+        TestGame game = await Start();
+        await game.ClearPiles();
         return game;
     }
 
@@ -105,6 +117,8 @@ public sealed class TestGame
         await Play(card, Monster);
         return card;
     }
+
+    public static IEnumerable<string> Names(IEnumerable<CardModel> cards) => cards.Select(c => c.Id.Entry);
 
     public static int Count<T>(IEnumerable<CardModel> cards) => cards.Count(c => c is T);
 }
