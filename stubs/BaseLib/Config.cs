@@ -9,8 +9,6 @@ public abstract class SimpleModConfig
     private IEnumerable<PropertyInfo> Properties =>
         GetType().GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.CanRead && p.CanWrite);
 
-    public IEnumerable<string> SettingNames => Properties.Select(p => p.Name);
-
     public object? GetSetting(string name) => Property(name).GetValue(null);
 
     public void SetSetting(string name, object? value) => Property(name).SetValue(null, value);

@@ -116,7 +116,7 @@ public class CombatManager
             state.TurnNumber++;
             player.Creature.Block = 0;
             decimal maxEnergy = Hook.Listeners(combatState).Aggregate((decimal)BaseMaxEnergy, (n, l) => l.ModifyMaxEnergy(player, n));
-            state.MaxEnergy = state.Energy = (int)maxEnergy;
+            state.Energy = (int)maxEnergy;
             await Hook.Each(combatState, l => l.BeforeHandDraw(player, context, combatState));
             decimal handDraw = Hook.Listeners(combatState).Aggregate((decimal)BaseHandDraw, (n, l) => l.ModifyHandDraw(player, n));
             await CardPileCmd.Draw(context, handDraw, player, true);

@@ -155,7 +155,5 @@ namespace MegaCrit.Sts2.Core.Entities.Players
         public int TurnNumber { get; internal set; }
 
         public int Energy { get; internal set; }
-
-        public int MaxEnergy { get; internal set; }
     }
 }

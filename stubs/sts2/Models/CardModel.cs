@@ -88,10 +88,6 @@ public abstract class CardModel : AbstractModel
 
     public DynamicVarSet DynamicVars => _dynamicVars ??= new DynamicVarSet(this, CanonicalVars);
 
-    public IEnumerable<IHoverTip> HoverTips => ExtraHoverTips;
-
-    public bool ShouldGlowGold => ShouldGlowGoldInternal;
-
     public virtual IEnumerable<CardKeyword> CanonicalKeywords => Array.Empty<CardKeyword>();
 
     protected virtual HashSet<CardTag> CanonicalTags => new();

@@ -22,8 +22,6 @@ public abstract class RelicModel : AbstractModel
 
     public DynamicVarSet DynamicVars => _dynamicVars ??= new DynamicVarSet(this, CanonicalVars);
 
-    public IEnumerable<IHoverTip> HoverTips => ExtraHoverTips;
-
     public string SelectionScreenPrompt => $"Choose for {Id.Entry}";
 
     protected virtual IEnumerable<DynamicVar> CanonicalVars => Array.Empty<DynamicVar>();

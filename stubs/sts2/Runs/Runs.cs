@@ -46,8 +46,6 @@ namespace MegaCrit.Sts2.Core.Runs
     {
         public static RunManager Instance { get; } = new();
 
-        public RunState? CurrentRun { get; private set; }
-
         public ActChangeSynchronizer ActChangeSynchronizer { get; private set; } = new();
 
         /// <summary>Starts a run with one player per character; the first is the local player.</summary>
@@ -67,7 +65,6 @@ namespace MegaCrit.Sts2.Core.Runs
             }
             LocalContext.NetId = run.Players[0].NetId;
             ActChangeSynchronizer = new ActChangeSynchronizer();
-            CurrentRun = run;
             return run;
         }
     }
