@@ -183,14 +183,7 @@ public class GrowAndReproduceTests
     }
 
     [Fact]
-    public async Task AllGrowGivesAllGrowPower()
-    {
-        TestGame game = await TestGame.StartCleared();
-
-        await game.Play<AllGrow>();
-
-        Assert.Equal(1, game.Player.Creature.GetPowerAmount<AllGrowPower>());
-    }
+    public Task AllGrowGivesAllGrowPower() => TestGame.AssertPowerOnOwner<AllGrow, AllGrowPower>(1);
 
     [Fact]
     public async Task LoveStrikeDealsSixAndReproducesTwo()
@@ -231,24 +224,10 @@ public class GrowAndReproduceTests
     }
 
     [Fact]
-    public async Task MicFateGivesMicFatePower()
-    {
-        TestGame game = await TestGame.StartCleared();
-
-        await game.Play<MicFate>();
-
-        Assert.Equal(1, game.Player.Creature.GetPowerAmount<MicFatePower>());
-    }
+    public Task MicFateGivesMicFatePower() => TestGame.AssertPowerOnOwner<MicFate, MicFatePower>(1);
 
     [Fact]
-    public async Task LifeSymphonyGivesTwoLifeSymphonyPower()
-    {
-        TestGame game = await TestGame.StartCleared();
-
-        await game.Play<LifeSymphony>();
-
-        Assert.Equal(2, game.Player.Creature.GetPowerAmount<LifeSymphonyPower>());
-    }
+    public Task LifeSymphonyGivesTwoLifeSymphonyPower() => TestGame.AssertPowerOnOwner<LifeSymphony, LifeSymphonyPower>(2);
 
     [Fact]
     public async Task GrowNeedsTwoGroupOrCreateCandidates()

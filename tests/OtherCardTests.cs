@@ -353,19 +353,19 @@ public class OtherCardTests
     }
 
     [Fact]
-    public Task NutrientGivesFeelNoPainThree() => AssertPowerOnOwner<Nutrient, FeelNoPainPower>(3);
+    public Task NutrientGivesFeelNoPainThree() => TestGame.AssertPowerOnOwner<Nutrient, FeelNoPainPower>(3);
 
     [Fact]
-    public Task RebornGivesRebornPowerOne() => AssertPowerOnOwner<Reborn, RebornPower>(1);
+    public Task RebornGivesRebornPowerOne() => TestGame.AssertPowerOnOwner<Reborn, RebornPower>(1);
 
     [Fact]
-    public Task ReFormGivesReFormPowerOne() => AssertPowerOnOwner<ReForm, ReFormPower>(1);
+    public Task ReFormGivesReFormPowerOne() => TestGame.AssertPowerOnOwner<ReForm, ReFormPower>(1);
 
     [Fact]
-    public Task PumpkinMoonGivesPumpkinMoonPowerSix() => AssertPowerOnOwner<PumpkinMoon, PumpkinMoonPower>(6);
+    public Task PumpkinMoonGivesPumpkinMoonPowerSix() => TestGame.AssertPowerOnOwner<PumpkinMoon, PumpkinMoonPower>(6);
 
     [Fact]
-    public Task LifeFeedingBackGivesLifeFeedingBackPowerOne() => AssertPowerOnOwner<LifeFeedingBack, LifeFeedingBackPower>(1);
+    public Task LifeFeedingBackGivesLifeFeedingBackPowerOne() => TestGame.AssertPowerOnOwner<LifeFeedingBack, LifeFeedingBackPower>(1);
 
     [Fact]
     public async Task SqueezeItHitsThreeAndPutsSqueezeOneOnTheTarget()
@@ -388,15 +388,6 @@ public class OtherCardTests
         Assert.Equal(984, game.Monster.CurrentHp);
         Assert.Equal(1, game.Player.Creature.GetPowerAmount<HandLimitPower>());
         Assert.Equal(11, MaxHandSizePatch.GetMaxHandSize(game.Player));
-    }
-
-    private static async Task AssertPowerOnOwner<TCard, TPower>(int amount) where TCard : CardModel where TPower : PowerModel
-    {
-        TestGame game = await TestGame.Start();
-
-        await game.Play<TCard>();
-
-        Assert.Equal(amount, game.Player.Creature.GetPowerAmount<TPower>());
     }
 
     private static async Task<List<int>> Picks(int seed, Func<TestGame, Task> play)

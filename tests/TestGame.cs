@@ -118,6 +118,16 @@ public sealed class TestGame
         return card;
     }
 
+    /// <summary>Plays a TCard and checks it gave its owner amount of TPower.</summary>
+    public static async Task AssertPowerOnOwner<TCard, TPower>(int amount) where TCard : CardModel where TPower : PowerModel
+    {
+        TestGame game = await StartCleared();
+
+        await game.Play<TCard>();
+
+        Assert.Equal(amount, game.Player.Creature.GetPowerAmount<TPower>());
+    }
+
     public static IEnumerable<string> Names(IEnumerable<CardModel> cards) => cards.Select(c => c.Id.Entry);
 
     public static int Count<T>(IEnumerable<CardModel> cards) => cards.Count(c => c is T);
