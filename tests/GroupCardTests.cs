@@ -188,16 +188,19 @@ public class GroupCardTests
         AllIn(PileType.Exhaust, copies.Append(played));
     }
 
-    [Fact]
-    public async Task PandaDealsSixAndPlatesTheDamageDealtAtThree()
+    [Theory]
+    [InlineData(999, 6)]
+    [InlineData(2, 2)]
+    public async Task PandaDealsSixAndPlatesTheDamageDealtAtThree(int monsterHp, int plating)
     {
-        TestGame game = await TestGame.StartCleared();
+        TestGame game = await TestGame.Start(monsterHp: monsterHp, monsters: 2);
+        await game.ClearPiles();
         await game.AddMany<Panda>(2, PileType.Discard);
 
         await game.Play<Panda>();
 
-        Assert.Equal(993, game.Monster.CurrentHp);
-        Assert.Equal(6, game.Player.Creature.GetPowerAmount<PlatingPower>());
+        Assert.Equal(Math.Max(0, monsterHp - 6), game.Monster.CurrentHp);
+        Assert.Equal(plating, game.Player.Creature.GetPowerAmount<PlatingPower>());
     }
 
     [Fact]

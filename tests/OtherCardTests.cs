@@ -6,6 +6,7 @@ using lifemastermod.Scripts.Power;
 using MegaCrit.Sts2.Core.Combat;
 using MegaCrit.Sts2.Core.Commands;
 using MegaCrit.Sts2.Core.Entities.Cards;
+using MegaCrit.Sts2.Core.Entities.Relics;
 using MegaCrit.Sts2.Core.Models;
 using MegaCrit.Sts2.Core.Models.Cards;
 using MegaCrit.Sts2.Core.Models.Powers;
@@ -82,6 +83,33 @@ public class OtherCardTests
         Assert.Equal(0, TestGame.Count<MimicLife>(live));
         Assert.Equal(1, TestGame.Count<NeverEndMiracle>(live));
         Assert.True(TestGame.Count<MimicLife>(game.State.ExhaustPile.Cards) >= 2);
+    }
+
+    [Fact]
+    public async Task DeathFateExhaustsEachCombatCopyOnceWhenTwoDeckCopiesOfItArePicked()
+    {
+        TestGame game = await TestGame.Start(deck: [ModelDb.Card<MimicLife>()]);
+        var tally = (ExhaustTally)game.Player.ObtainRelic(ModelDb.Relic<ExhaustTally>());
+        game.Pick = (options, _) => options.Where(c => c is MimicLife);
+
+        await game.Play<DeathFate>();
+
+        Assert.Equal(2, game.Offers.Single().Count(c => c is MimicLife));
+        Assert.Equal(TestGame.Count<MimicLife>(game.State.ExhaustPile.Cards), tally.Exhausts);
+    }
+
+    /// <summary>Counts every move of a card into the exhaust pile.</summary>
+    public sealed class ExhaustTally : RelicModel
+    {
+        public override RelicRarity Rarity => RelicRarity.Event;
+
+        public int Exhausts { get; private set; }
+
+        public override Task AfterCardChangedPiles(CardModel card, PileType oldPileType, AbstractModel? source)
+        {
+            if (card.Pile?.Type == PileType.Exhaust) Exhausts++;
+            return Task.CompletedTask;
+        }
     }
 
     [Fact]

@@ -83,10 +83,10 @@ public class DeathFate()
             var allCards1 = drawPile1.Concat(handPile1).Concat(discardPile1).ToList();
 
             var exhaustTasks = new List<Task>();
-            foreach (var card in selectedCards)
+            foreach (var card in selectedCards.DistinctBy(c => c.Id))
             {
                 // Matching is by Id, so choosing one deck card exhausts every combat copy with
-                // that Id across the draw, hand and discard piles.
+                // that Id across the draw, hand and discard piles, once however many copies were picked.
                 foreach(var c in allCards1)
                 {
                     if (c.Id == card.Id)

@@ -47,10 +47,9 @@ public class HaloLife : AbstractLMCard
     private int REcount => RECardLogicUtils.GetDeckDifference(this);
 
     /// <summary>
-    /// The glow starts at a difference of 1, but strength needs at least 2, so a difference of
-    /// exactly 1 glows without granting anything.
+    /// The glow starts at a difference of 2, where strength is first granted.
     /// </summary>
-    protected override bool ShouldGlowGoldInternal => REcount >= 1;
+    protected override bool ShouldGlowGoldInternal => REcount >= 2;
 
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
     {

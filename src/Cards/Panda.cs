@@ -69,9 +69,9 @@ public class Panda()
         // damage.
         if (consumedCount > 0)
         {
-            // Plating equals every hit's total plus its overkill, so a 6 damage hit on an enemy
-            // with 2 HP left still grants 6 plus whatever overkill the result reports.
-            var totalDamage = attackCommand.Results.SelectMany(r => r).Sum(r => r.TotalDamage + r.OverkillDamage);
+            // Plating equals every hit's total, so a 6 damage hit on an enemy with 2 HP left
+            // grants 2; the overkill is not counted.
+            var totalDamage = attackCommand.Results.SelectMany(r => r).Sum(r => r.TotalDamage);
             await PowerCmd.Apply<PlatingPower>(choiceContext, base.Owner.Creature, totalDamage, base.Owner.Creature,
                 this);
         }

@@ -68,7 +68,7 @@ public class LifeMark : AbstractLMRelic
         {
             Flash();
             List<CardModel> list = [combatState.CreateCard<Dazed>(Owner)];
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardsToCombat(list, PileType.Deck, Owner, CardPilePosition.Random));
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardsToCombat(list, PileType.Draw, Owner, CardPilePosition.Random));
             await Cmd.Wait(0.5f);
         }
     }

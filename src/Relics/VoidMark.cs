@@ -68,7 +68,7 @@ public class VoidMark : AbstractLMRelic
         {
             Flash();
             List<CardModel> list = [combatState.CreateCard<MegaCrit.Sts2.Core.Models.Cards.Void>(Owner)];
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardsToCombat(list, PileType.Deck, Owner, CardPilePosition.Random));
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardsToCombat(list, PileType.Draw, Owner, CardPilePosition.Random));
             await Cmd.Wait(0.5f);
         }
     }

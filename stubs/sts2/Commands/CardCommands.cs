@@ -54,7 +54,7 @@ namespace MegaCrit.Sts2.Core.Commands
         {
             card.Owner ??= player;
             card.CombatState ??= player.PlayerCombatState!.CombatState;
-            return await Move(card, newPileType == PileType.Deck ? PileType.Draw : newPileType, position, null);
+            return await Move(card, newPileType, position, null);
         }
 
         public static async Task<IReadOnlyList<CardPileAddResult>> AddGeneratedCardsToCombat(IEnumerable<CardModel> cards, PileType newPileType, Player player, CardPilePosition position = CardPilePosition.Bottom)
