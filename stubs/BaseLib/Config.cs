@@ -11,8 +11,6 @@ public abstract class SimpleModConfig
 
     public object? GetSetting(string name) => Property(name).GetValue(null);
 
-    public void SetSetting(string name, object? value) => Property(name).SetValue(null, value);
-
     private PropertyInfo Property(string name) =>
         Properties.FirstOrDefault(p => p.Name == name) ?? throw new KeyNotFoundException($"no setting named {name}");
 }

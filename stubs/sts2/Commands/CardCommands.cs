@@ -49,7 +49,7 @@ namespace MegaCrit.Sts2.Core.Commands
             return results;
         }
 
-        /// <summary>Puts a card made during combat into one of the player's combat piles; the deck means the draw pile.</summary>
+        /// <summary>Puts a card made during combat into one of the player's piles.</summary>
         public static async Task<CardPileAddResult> AddGeneratedCardToCombat(CardModel card, PileType newPileType, Player player, CardPilePosition position = CardPilePosition.Bottom)
         {
             card.Owner ??= player;

@@ -121,7 +121,7 @@ namespace MegaCrit.Sts2.Core.Entities.Players
 
         public List<PotionModel> Potions { get; } = new();
 
-        public int MaxPotionSlots { get; set; } = 3;
+        public int MaxPotionSlots { get; } = 3;
 
         public UnlockState UnlockState { get; } = new();
 
