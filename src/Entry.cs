@@ -49,7 +49,7 @@ public class Entry
     }
 
         [HarmonyPatch(typeof(MegaCrit.Sts2.Core.Models.Events.TheArchitect), "WinRun")]
-        internal static class WatcherArchitectWinRunPatch
+        internal static class TheArchitectWinRunPatch
         {
             /// <summary>
             /// If the event has dialogue loaded, the normal path runs; otherwise the run end is

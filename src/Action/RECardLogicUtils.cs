@@ -39,13 +39,13 @@ public static class RECardLogicUtils
 
         // A card being played is in none of these piles, so it is added back so that it counts
         // itself.
-        int myCounterpartVolume = isInBattlefieldPiles ? battlefieldPilesCount : battlefieldPilesCount + 1;
+        int combatCardCount = isInBattlefieldPiles ? battlefieldPilesCount : battlefieldPilesCount + 1;
 
 
-        int deckVolume = PileType.Deck.GetPile(card.Owner).Cards.Count;
+        int deckCount = PileType.Deck.GetPile(card.Owner).Cards.Count;
 
 
-        int rawDifference = Math.Abs(myCounterpartVolume - deckVolume);
+        int rawDifference = Math.Abs(combatCardCount - deckCount);
 
 
         // Doubling is done once per MirrorElf, so it grows by powers of two and can overflow int

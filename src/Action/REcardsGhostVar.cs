@@ -24,9 +24,9 @@ public class REcardsGhostVar : DynamicVar
     }
     public override void UpdateCardPreview(CardModel card, CardPreviewMode previewMode, Creature? target, bool runGlobalHooks)
     {
-        int cardinality = RECardLogicUtils.GetDeckDifference(card);
+        int difference = RECardLogicUtils.GetDeckDifference(card);
         // Decimal division keeps fractions. Example: base 2 with difference 7 shows 2 + 7/3, about
         // 4.33.
-        PreviewValue = BaseValue + cardinality / 3m;
+        PreviewValue = BaseValue + difference / 3m;
     }
 }

@@ -20,8 +20,8 @@ public class REcardsVar : DynamicVar
     }
     public override void UpdateCardPreview(CardModel card, CardPreviewMode previewMode, Creature? target, bool runGlobalHooks)
     {
-        int cardinality = RECardLogicUtils.GetDeckDifference(card);
+        int difference = RECardLogicUtils.GetDeckDifference(card);
         // Adds the full difference to the base. Example: base 3, difference 5 gives 8.
-        PreviewValue = BaseValue + cardinality;
+        PreviewValue = BaseValue + difference;
     }
 }

@@ -68,13 +68,13 @@ using global::lifemastermod.Scripts.Action;
 	        int times  = REcount;
 	        // One base pass plus one extra pass per IceMoonPower stack; with 2 stacks, the effect
 	        // runs 3 times.
-	        int times0 = 1;
+	        int passes = 1;
 	        if (Owner.Creature.HasPower<IceMoonPower>())
 	        {
-		        times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+		        passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
 	        }
 	        
-	        for (int i = 0; i < times0; i++)
+	        for (int i = 0; i < passes; i++)
 	        {
 		        // With a difference of zero or below, nothing is applied, but the card is still
 		        // played and exhausted.

@@ -82,8 +82,8 @@ public class Bee() : AbstractLMCard(0, CardType.Attack, CardRarity.Token, Target
         {
             // The clone goes on top of the discard pile, so it comes back after a reshuffle and is
             // drawn again, cloning itself once more.
-            CardModel toMe = CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(toMe, PileType.Discard, this.Owner, CardPilePosition.Top));
+            CardModel clone = CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, this.Owner, CardPilePosition.Top));
         }
     }
 

@@ -80,8 +80,8 @@ public class Cheetah() : AbstractLMCard(1, CardType.Attack, CardRarity.Uncommon,
         {
             // Each draw of this instance adds a clone to the top of the discard pile, just as Bee
             // does.
-            CardModel toMe = CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(toMe, PileType.Discard, this.Owner, CardPilePosition.Top));
+            CardModel clone = CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, this.Owner, CardPilePosition.Top));
         }
     }
     protected override void OnUpgrade()

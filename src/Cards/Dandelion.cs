@@ -75,13 +75,13 @@ public class Dandelion() : AbstractLMCard(0, CardType.Skill, CardRarity.Uncommon
     {
         if (card == this)
         {
-            CardModel toMe = CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(toMe, PileType.Discard, this.Owner, CardPilePosition.Top));
+            CardModel clone = CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, this.Owner, CardPilePosition.Top));
             // An upgraded card adds 2 clones per draw rather than 1, so copies increase faster.
             if(IsUpgraded)
             {
-                CardModel toMe1 = CreateClone();
-                CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(toMe1, PileType.Discard, this.Owner, CardPilePosition.Top));
+                CardModel secondClone = CreateClone();
+                CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(secondClone, PileType.Discard, this.Owner, CardPilePosition.Top));
             }
         }
     }

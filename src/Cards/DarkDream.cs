@@ -53,16 +53,16 @@ public class DarkDream()
             // X cards come from each of the two pools, so the hand ends with 2*X new cards, e.g.
             // X=3 gives 6.
             int DD_N = energy;
-            List<CardModel> SDCardPool = LMList.GetLDList();
+            List<CardModel> ldCardPool = LMList.GetLDList();
             // Both draws use the run's combat generation RNG, so the picks follow the seeded run
             // state.
-            var GetSDCards = CardFactory.GetForCombat(Owner, SDCardPool, DD_N, Owner.RunState.Rng.CombatCardGeneration);
-            foreach (var card in GetSDCards){
+            var ldCards = CardFactory.GetForCombat(Owner, ldCardPool, DD_N, Owner.RunState.Rng.CombatCardGeneration);
+            foreach (var card in ldCards){
                 CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card, PileType.Hand, Owner), 1.2f, CardPreviewStyle.MessyLayout);
             }
-            List<CardModel> REAGCardPool = LMList.GetREList();
-            var GetREAGCard = CardFactory.GetForCombat(Owner, REAGCardPool, DD_N, Owner.RunState.Rng.CombatCardGeneration);
-            foreach (var card in GetREAGCard){
+            List<CardModel> reCardPool = LMList.GetREList();
+            var reCards = CardFactory.GetForCombat(Owner, reCardPool, DD_N, Owner.RunState.Rng.CombatCardGeneration);
+            foreach (var card in reCards){
                 CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card, PileType.Hand, Owner), 1.2f, CardPreviewStyle.MessyLayout);
             }
         }

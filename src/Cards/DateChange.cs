@@ -43,8 +43,8 @@ public class DateChange() : AbstractLMCard(0, CardType.Skill, CardRarity.Rare, T
         await CardCmd.Discard(choiceContext, validCards);
         foreach (CardModel card in validCards)
         {
-            CardModel card1 = card.CreateClone();
-            await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Hand, Owner);
+            CardModel clone = card.CreateClone();
+            await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Hand, Owner);
         }
     }
 

@@ -52,11 +52,11 @@ public class DeathFate()
             .Execute(choiceContext);
 
         var player = Owner;
-        IReadOnlyList<CardModel> ExPile = PileType.Deck.GetPile(player).Cards;
+        IReadOnlyList<CardModel> deckPile = PileType.Deck.GetPile(player).Cards;
 
         // The choice is made from the deck list, not from the combat piles, so only cards the
         // player owns can be picked.
-        var validCards = ExPile
+        var validCards = deckPile
             .Where(c => c.Tags.Contains(LMCardTags.Group)||c.Tags.Contains(LMCardTags.Create)).ToList();
         int count = validCards.Count;
         
@@ -76,18 +76,18 @@ public class DeathFate()
                     choiceContext, validCards, player, prefs))
                 .ToList();
 						
-            IReadOnlyList<CardModel> drawPile1 = PileType.Draw.GetPile(player).Cards;
-            IReadOnlyList<CardModel> handPile1 = PileType.Hand.GetPile(player).Cards;
-            IReadOnlyList<CardModel> discardPile1 = PileType.Discard.GetPile(player).Cards;
+            IReadOnlyList<CardModel> drawPile = PileType.Draw.GetPile(player).Cards;
+            IReadOnlyList<CardModel> handPile = PileType.Hand.GetPile(player).Cards;
+            IReadOnlyList<CardModel> discardPile = PileType.Discard.GetPile(player).Cards;
             // The exhaust pile is not included, so cards already exhausted are not touched again.
-            var allCards1 = drawPile1.Concat(handPile1).Concat(discardPile1).ToList();
+            var allCards = drawPile.Concat(handPile).Concat(discardPile).ToList();
 
             var exhaustTasks = new List<Task>();
             foreach (var card in selectedCards.DistinctBy(c => c.Id))
             {
                 // Matching is by Id, so choosing one deck card exhausts every combat copy with
                 // that Id across the draw, hand and discard piles, once however many copies were picked.
-                foreach(var c in allCards1)
+                foreach(var c in allCards)
                 {
                     if (c.Id == card.Id)
                     {

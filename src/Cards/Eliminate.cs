@@ -47,10 +47,10 @@ public class Eliminate()
             DynamicVars.CalculatedBlock.Props, cardPlay, false);
 
         var player = Owner;
-        IReadOnlyList<CardModel> ExPile = PileType.Discard.GetPile(player).Cards;
+        IReadOnlyList<CardModel> discardPile = PileType.Discard.GetPile(player).Cards;
         // The list is copied with ToList so that exhausting cards does not change the collection
         // being looped over.
-        var validCards = ExPile
+        var validCards = discardPile
             .Where(c => c.Tags.Contains(LMCardTags.Group)||c.Tags.Contains(LMCardTags.Create)).ToList();
         if (validCards.Count > 0)
         {

@@ -71,14 +71,14 @@ public class Ending() : AbstractLMCard(
         // Read once before the loop, so every repeat uses the same count even if a hit changes the
         // deck.
         int times = REcount;
-        int times0 = 1;
+        int passes = 1;
         // Each stack of IceMoonPower adds one more pass; with 2 stacks the card attacks 3 times,
         // with none it attacks once.
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
-        for (int i = 0; i < times0; i++)
+        for (int i = 0; i < passes; i++)
         {
             // Below the threshold the loop still runs but deals nothing, so with a count of 8
             // against 9 the card is played for no effect.

@@ -68,8 +68,8 @@ public class FateBack() : AbstractLMCard(
             // hand as generated cards.
             for (int i = 0; i < DynamicVars["RE"].BaseValue; i++)
             {
-                CardModel card1 = selectedCard.CreateClone();
-                await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Hand, Owner);
+                CardModel clone = selectedCard.CreateClone();
+                await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Hand, Owner);
             }
         }
 

@@ -57,8 +57,8 @@ public class FateImbalance() : AbstractLMCard(
         for (int i = 0; i < DynamicVars["HT2"].BaseValue; i++)
         {
             var card = CombatState.CreateCard<Dazed>(this.Owner);
-            var coins = await CardPileCmd.AddGeneratedCardToCombat(card, PileType.Discard, Owner);
-            CardCmd.PreviewCardPileAdd(coins, 1.2f);        // 逐張刻入廢牌堆
+            var createdCard = await CardPileCmd.AddGeneratedCardToCombat(card, PileType.Discard, Owner);
+            CardCmd.PreviewCardPileAdd(createdCard, 1.2f);        // 逐張刻入廢牌堆
 
         }
     }

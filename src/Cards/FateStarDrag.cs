@@ -80,9 +80,9 @@ public class FateStarDrag() : AbstractLMCard(
                 {
                     // 1. 讀取消耗墳墓
                     Player owner = Owner;
-                    IReadOnlyList<CardModel> ExPile = PileType.Exhaust.GetPile(owner).Cards;
+                    IReadOnlyList<CardModel> exhaustPile = PileType.Exhaust.GetPile(owner).Cards;
                     // 2. 過濾：不要狀態牌，也不要詛咒牌
-                    List<CardModel> validCards = ExPile
+                    List<CardModel> validCards = exhaustPile
                         .Where(c => c.Type != CardType.Status && c.Type != CardType.Curse)
                         .ToList();
 

@@ -107,10 +107,10 @@ public class FireElf() : AbstractLMCard(
     {
         if (card == this)
         {
-            var card1 = this.CreateClone();
-            var coins = await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Discard, Owner);
+            var clone = this.CreateClone();
+            var createdCard = await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner);
 
-            CardCmd.PreviewCardPileAdd(coins, 0.3f, CardPreviewStyle.HorizontalLayout);        // 逐張刻入廢牌堆
+            CardCmd.PreviewCardPileAdd(createdCard, 0.3f, CardPreviewStyle.HorizontalLayout);        // 逐張刻入廢牌堆
 
         }
     }

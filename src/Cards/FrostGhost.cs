@@ -51,14 +51,14 @@ public class FrostGhost : AbstractLMCard
         var times = REcount;
         // One base pass plus one extra pass per stack of IceMoonPower; with 2 stacks the volley
         // runs 3 times.
-        var times0 = 1;
+        var passes = 1;
         //冰封月
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
 
-        for (var i = 0; i < times0; i++)
+        for (var i = 0; i < passes; i++)
         {
             // Integer division, so hits step up every 3 points of difference: a difference of 0
             // gives 2 hits, 5 gives 3, 9 gives 5. It is read again on each pass, so a change

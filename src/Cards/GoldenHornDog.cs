@@ -66,14 +66,14 @@ public class GoldenHornDog : AbstractLMCard
         //RE>=Dr时多抽一张牌
         var times = REcount;
         // Draw passes are one plus the IceMoonPower stacks; each pass draws a single card.
-        var times0 = 1;
+        var passes = 1;
         //冰封月
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
 
-        for (var i = 0; i < times0; i++)
+        for (var i = 0; i < passes; i++)
         {
             // The difference is read once before the loop, so every pass checks the same value;
             // below "Dr" (5) nothing is drawn however many stacks there are.

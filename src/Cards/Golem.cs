@@ -57,18 +57,18 @@ public class Golem : AbstractLMCard
         var times = REcount;
         // Plating applications are one plus the IceMoonPower stacks, each adding "Dr2" stacks; at
         // 3 per application with 1 moon stack the total is 6.
-        var times0 = 1;
+        var passes = 1;
         //冰封月
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
 
         // Below the threshold the card does nothing and is not exhausted, so it stays in the
         // cycle.
         if (times >= DynamicVars["Dr"].BaseValue)
         {
-            for (var i = 0; i < times0; i++)
+            for (var i = 0; i < passes; i++)
             {
                 await PowerCmd.Apply<PlatingPower>(
                     choiceContext,

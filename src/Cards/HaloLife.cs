@@ -63,14 +63,14 @@ public class HaloLife : AbstractLMCard
         var times = REcount;
         // The full difference is used as the strength amount; nothing is halved.
         var halfTimes = times;
-        var times0 = 1;
+        var passes = 1;
         //冰封月
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
 
-        for (var i = 0; i < times0; i++)
+        for (var i = 0; i < passes; i++)
         {
             // Each pass adds the same amount; a difference of 4 with 1 moon stack gives 8
             // strength.

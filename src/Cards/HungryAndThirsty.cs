@@ -28,9 +28,9 @@ public class HungryAndThirsty : AbstractLMCard
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
         //将消耗牌堆中的随机HT张牌加入手牌
         var player = Owner;
-        var ExPile = player.PlayerCombatState.ExhaustPile.Cards;
+        var exhaustPile = player.PlayerCombatState.ExhaustPile.Cards;
         // Status and curse cards are left out, so only playable card types come back.
-        var validCards = ExPile.Where(c => c.Type != CardType.Status && c.Type != CardType.Curse).ToList();
+        var validCards = exhaustPile.Where(c => c.Type != CardType.Status && c.Type != CardType.Curse).ToList();
 
         if (validCards.Count > 0)
         {

@@ -54,13 +54,13 @@ public class IronGrass():AbstractLMCard(0, CardType.Skill, CardRarity.Rare, Targ
 		int times = REcount;
 		// One pass, plus one more for each IceMoonPower stack. For example, 2 stacks gives 3
 		// Plating applications.
-		int times0 = 1;
+		int passes = 1;
 		if (Owner.Creature.HasPower<IceMoonPower>())
 		{
-			times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+			passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
 		}
 
-		for (int i = 0; i < times0; i++)
+		for (int i = 0; i < passes; i++)
 		{
 			// The Dr check sits inside the loop, but its inputs don't change, so either all passes
 			// apply Plating or none do.

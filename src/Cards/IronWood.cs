@@ -54,13 +54,13 @@ public class IronWood() : AbstractLMCard(2, CardType.Skill, CardRarity.Rare, Tar
         int times = REcount;
         // The base pass is joined by one extra pass per IceMoonPower stack. With 1 stack and the
         // threshold met, the card gives 2 energy.
-        int times0 = 1;
+        int passes = 1;
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
 
-        for (int i = 0; i < times0; i++)
+        for (int i = 0; i < passes; i++)
         {
             // times is fixed before the loop, so either all passes grant energy or none do.
             if (times >= DynamicVars["Dr"].BaseValue)

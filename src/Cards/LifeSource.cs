@@ -49,16 +49,16 @@ public class LifeSource() : AbstractLMCard(0, CardType.Skill, CardRarity.Rare, T
     {
         int times = REcount;
         // IceMoonPower stacks add passes to both threshold loops alike.
-        int times0 = 1;
+        int passes = 1;
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
         // Both checks are independent ifs, so meeting Dr2 also meets Dr when Dr2 is greater than
         // or equal to Dr.
         if (times >= DynamicVars["Dr"].BaseValue)
         {
-            for (int i = 0; i < times0; i++)
+            for (int i = 0; i < passes; i++)
             {
                 await PlayerCmd.GainEnergy(1, Owner);
                 // The upgrade is handled here rather than through a var, giving 2 energy per pass
@@ -72,7 +72,7 @@ public class LifeSource() : AbstractLMCard(0, CardType.Skill, CardRarity.Rare, T
         }
         if (times >= DynamicVars["Dr2"].BaseValue)
         {
-            for (int i = 0; i < times0; i++)
+            for (int i = 0; i < passes; i++)
             {
                 await PlayerCmd.GainEnergy(1, Owner);
             }

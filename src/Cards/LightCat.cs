@@ -89,8 +89,8 @@ public class LightCat() : AbstractLMCard(
         // copies grows with each draw.
         if (card == this)
         {
-            var apparition = this.CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(apparition, PileType.Discard, Owner), 0.3f,
+            var clone = this.CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner), 0.3f,
                 CardPreviewStyle.HorizontalLayout);
         }
     }

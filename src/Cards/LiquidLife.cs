@@ -84,8 +84,8 @@ public class LiquidLife() : AbstractLMCard(
         // Each draw adds a clone to the discard pile, feeding later plays with copies to exhaust.
         if (card == this)
         {
-            var apparition = CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(apparition, PileType.Discard, Owner), 0.3f,
+            var clone = CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner), 0.3f,
                 CardPreviewStyle.HorizontalLayout);
         }
     }

@@ -63,12 +63,12 @@ public class MasterJudgement() : AbstractLMCard(
         {
             await CreatureCmd.TriggerAnim(Owner.Creature, "Cast",
                 Owner.Character.CastAnimDelay);
-            var tVector2Nullable = VfxCmd.GetSideCenterFloor(CombatSide.Enemy, CombatState);
+            var enemyFloorCenter = VfxCmd.GetSideCenterFloor(CombatSide.Enemy, CombatState);
             // The effect is drawn only when a floor position and a combat room are found; the kill
             // goes ahead either way.
-            if (tVector2Nullable.HasValue)
+            if (enemyFloorCenter.HasValue)
             {
-                var node = NLargeMagicMissileVfx.Create(tVector2Nullable.Value, new Godot.Color("8c2447"));
+                var node = NLargeMagicMissileVfx.Create(enemyFloorCenter.Value, new Godot.Color("8c2447"));
                 if (node != null)
                 {
                     NCombatRoom.Instance?.CombatVfxContainer.AddChildSafely(node);

@@ -75,8 +75,8 @@ public class MimicLife : AbstractLMCard {
     /// </summary>
     public override async Task AfterCardDrawn(PlayerChoiceContext choiceContext, CardModel card, bool fromHandDraw) {
         if (card == this) {
-            var card1 = this.CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Discard, Owner), 0.3f,
+            var clone = this.CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner), 0.3f,
                 CardPreviewStyle.HorizontalLayout);
         }
     }

@@ -44,14 +44,14 @@ public class NeverEndMiracle : AbstractLMCard, ITranscendenceCard {
         // REcount is captured once, so every repeat uses the same check even if cards are
         // generated in between.
         var times = REcount;
-        var times0 = 1;
+        var passes = 1;
         
         // Each IceMoon stack adds one extra repeat, e.g. 2 stacks give 3 attacks when the
         // condition holds.
         if (Owner.Creature.HasPower<Power.IceMoonPower>()) {
-            times0 += Owner.Creature.GetPowerAmount<Power.IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<Power.IceMoonPower>();
         }
-        for (var j = 0; j < times0; j++) {
+        for (var j = 0; j < passes; j++) {
             // Attacks only when the deck difference is at least Repeat (1); otherwise the card is
             // played for no effect.
             if (times >= DynamicVars.Repeat.IntValue) {

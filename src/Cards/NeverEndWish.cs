@@ -51,13 +51,13 @@ public class NeverEndWish : AbstractLMCard {
         // Checked once before the generation loop, so cards added in this play do not change
         // whether later repeats fire.
         var times = REcount;
-        var times0 = 1;
+        var passes = 1;
         // IceMoon stacks add generation rounds, each adding Dr random RE-list cards to hand, e.g.
         // 2 stacks with Dr 2 give 6 cards.
         if (Owner.Creature.HasPower<Power.IceMoonPower>()) {
-            times0 += Owner.Creature.GetPowerAmount<Power.IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<Power.IceMoonPower>();
         }
-        for (var j = 0; j < times0; j++) {
+        for (var j = 0; j < passes; j++) {
             if (times >= 1) {
                 var pool = LMList.GetREList();
                 // Uses the combat card generation RNG so generated cards follow the run's seeded

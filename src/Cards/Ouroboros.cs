@@ -41,13 +41,13 @@ public class Ouroboros : AbstractLMCard {
 
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay) {
         var times = REcount;
-        var times0 = 1;
+        var passes = 1;
         if (Owner.Creature.HasPower<Power.IceMoonPower>()) {
-            times0 += Owner.Creature.GetPowerAmount<Power.IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<Power.IceMoonPower>();
         }
         // Each round draws 9 cards and then blocks further draws with NoDraw, so IceMoon repeats
         // after the first add NoDraw stacks rather than more cards.
-        for (var j = 0; j < times0; j++) {
+        for (var j = 0; j < passes; j++) {
             if (times >= DynamicVars["Dr"].BaseValue || times <= DynamicVars["Dr2"].BaseValue) {
                 await CardPileCmd.Draw(choiceContext, DynamicVars["Dr3"].BaseValue,Owner);
                 await PowerCmd.Apply<NoDrawPower>(choiceContext,Owner.Creature,1m,Owner.Creature, this); 

@@ -85,8 +85,8 @@ public class Panda()
         {
             // The clone carries this card's state, including upgrades, and goes to discard so it
             // is drawn later rather than immediately.
-            var card1 = CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Discard, Owner));
+            var clone = CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner));
         }
     }
 

@@ -88,8 +88,8 @@ public class PoisonElf()
     {
         if (card == this)
         {
-            var card1 = CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Discard, Owner));
+            var clone = CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner));
         }
     }
 

@@ -43,10 +43,10 @@ public class Rehearsal : AbstractLMCard
         await CreatureCmd.GainBlock(Owner.Creature, DynamicVars.Block, cardPlay, false);
         
         var player = Owner;
-        var exPile = PileType.Exhaust.GetPile(player).Cards;
+        var exhaustPile = PileType.Exhaust.GetPile(player).Cards;
         // Only exhaust-pile cards tagged Group count, and the list is materialized so later pile
         // changes during the loop don't alter it.
-        var validCards = exPile.Where(c => c.Tags.Contains(LMCardTags.Group)).ToList(); 
+        var validCards = exhaustPile.Where(c => c.Tags.Contains(LMCardTags.Group)).ToList(); 
         if (validCards.Count > 0)
         {
             var amountToMove = (int)DynamicVars["HT"].BaseValue;

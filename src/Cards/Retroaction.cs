@@ -57,16 +57,16 @@ public class Retroaction : AbstractLMCard
         // Both piles are copied to lists before any card moves, so the loops do not walk a pile
         // that CardPileCmd.Add is changing; without the copies, cards just moved to draw would be
         // sent straight back.
-        List<CardModel> validCards1 = discardPile.ToList();
+        List<CardModel> discardCards = discardPile.ToList();
         var drawPile = PileType.Draw.GetPile(owner).Cards;
-        List<CardModel> validCards2 = drawPile.ToList();
-        foreach (var cardToTransform in validCards1)
+        List<CardModel> drawCards = drawPile.ToList();
+        foreach (var card in discardCards)
         {
-            await CardPileCmd.Add(cardToTransform, PileType.Draw, CardPilePosition.Top);
+            await CardPileCmd.Add(card, PileType.Draw, CardPilePosition.Top);
         }
-        foreach (var cardToTransform in validCards2)
+        foreach (var card in drawCards)
         {
-            await CardPileCmd.Add(cardToTransform, PileType.Discard, CardPilePosition.Top);
+            await CardPileCmd.Add(card, PileType.Discard, CardPilePosition.Top);
         }
     
     }

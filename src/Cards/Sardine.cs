@@ -159,8 +159,8 @@ public class Sardine : AbstractLMCard
         if (card == this)
         {
             
-            var card1 = CreateClone();
-            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Discard, Owner));
+            var clone = CreateClone();
+            CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner));
             
         }
     }

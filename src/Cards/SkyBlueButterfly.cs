@@ -79,15 +79,15 @@ public class SkyBlueButterfly : AbstractLMCard
         // The deck difference is read once, after the first hit, so every repeat in the loop below
         // uses the same value.
         var times = REcount;
-        int times0 = 1;
+        int passes = 1;
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
             // IceMoonPower stacks add repeats: with 2 stacks and no difference, the loop hits 3
             // times, on top of the first hit.
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
 
-        for(int j = 0 ; j < times0 ; j++)
+        for(int j = 0 ; j < passes ; j++)
         {
             // With any deck difference, no bonus hits happen and only the first attack lands.
             if (times == 0)

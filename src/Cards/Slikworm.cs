@@ -70,12 +70,12 @@ public class Slikworm() : AbstractLMCard(
         int times = REcount;
         // One pass by default, plus one for each stack of IceMoonPower; with 2 stacks, Blur can be
         // applied 3 times.
-        int times0 = 1;
+        int passes = 1;
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
-        for (int i = 0; i < times0; i++)
+        for (int i = 0; i < passes; i++)
         {
             // Both bounds are inclusive, so a difference of exactly 8 or exactly 3 triggers.
             if (times >= DynamicVars["Dr"].BaseValue || times <= DynamicVars["Dr2"].BaseValue)

@@ -101,9 +101,9 @@ public class Soil() : AbstractLMCard(
         // Only this instance counts; drawing another Soil copy makes that copy's own handler fire.
         if (card == this)
         {
-            var cardclone =this.CreateClone();
+            var clone =this.CreateClone();
             CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(
-                    cardclone, 
+                    clone, 
                     PileType.Draw, 
                     Owner, 
                     CardPilePosition.Random

@@ -65,14 +65,14 @@ public class Squirrel() : AbstractLMCard(
 
         int times = REcount;
         // One pass plus one for each IceMoonPower stack, but only if the threshold is met.
-        int times0 = 1;
+        int passes = 1;
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
         if (times >= DynamicVars["Dr"].BaseValue)
         {
-            for (int i = 0; i < times0; i++)
+            for (int i = 0; i < passes; i++)
             {
                 // The discard count is read again on every pass, so earlier passes shrink what
                 // later ones may move.

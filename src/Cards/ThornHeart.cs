@@ -73,18 +73,18 @@ public class ThornHeart() :
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
     {
         int times = REcount;
-        int times0 = 1;
+        int passes = 1;
         // Each IceMoon stack adds one extra Thorns application: 2 stacks make 3 applications of
         // Dr2.
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
         // Below the threshold the play does nothing and the card is not exhausted, so it can be
         // played again.
         if (times >= DynamicVars["Dr"].BaseValue)
         {
-            for (int j = 0; j < times0; j++)
+            for (int j = 0; j < passes; j++)
             {
                 await PowerCmd.Apply<ThornsPower>(choiceContext,
                     Owner.Creature,

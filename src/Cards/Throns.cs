@@ -71,14 +71,14 @@ public class Throns() :
     {
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
         int times = REcount;
-        int times0 = 1;
+        int passes = 1;
         if (Owner.Creature.HasPower<IceMoonPower>())
         {
-            times0 += Owner.Creature.GetPowerAmount<IceMoonPower>();
+            passes += Owner.Creature.GetPowerAmount<IceMoonPower>();
         }
         // Each IceMoon stack repeats the whole block burst: with 6 created cards and 1 stack, the
         // card gains block 12 times.
-        for (int j = 0; j < times0; j++)
+        for (int j = 0; j < passes; j++)
         {
             // The threshold gates gaining at all, not how much. With 3 cards it gains nothing, and
             // with 4 it gains block 4 times, not once.

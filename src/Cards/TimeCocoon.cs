@@ -88,9 +88,9 @@ public class TimeCocoon() : AbstractLMCard(0, CardType.Skill, CardRarity.Event,
         // drawn later.
         if (card == this)
         {
-            CardModel Ec = CreateClone();
+            CardModel clone = CreateClone();
             CardCmd.PreviewCardPileAdd(
-                await CardPileCmd.AddGeneratedCardToCombat(Ec, PileType.Hand, Owner));
+                await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Hand, Owner));
         }
     }
     protected override void OnUpgrade()

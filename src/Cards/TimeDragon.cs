@@ -71,9 +71,9 @@ public class TimeDragon() : AbstractLMCard(2, CardType.Power, CardRarity.Event,
         // Only this instance's draw triggers the clone; other drawn cards are ignored.
         if (card == this)
         {
-            CardModel Ec = CreateClone();
+            CardModel clone = CreateClone();
             CardCmd.PreviewCardPileAdd(
-                await CardPileCmd.AddGeneratedCardToCombat(Ec, PileType.Hand, Owner));
+                await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Hand, Owner));
         }
     }
     protected override void OnUpgrade()

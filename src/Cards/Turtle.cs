@@ -92,9 +92,9 @@ public class Turtle() : AbstractLMCard(0, CardType.Skill, CardRarity.Uncommon,
     {
         if (card == this)
         {
-            CardModel Ec = CreateClone();
+            CardModel clone = CreateClone();
             CardCmd.PreviewCardPileAdd(
-                await CardPileCmd.AddGeneratedCardToCombat(Ec, PileType.Hand, Owner));
+                await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Hand, Owner));
         }
     }
     protected override void OnUpgrade()

@@ -30,8 +30,8 @@ public class UnknownBurn() : AbstractLMCard(1, CardType.Skill, CardRarity.Uncomm
     {
         await CreatureCmd.GainBlock(Owner.Creature, DynamicVars.Block, cardPlay, false);
         var owner = Owner;
-        var ExPile = PileType.Exhaust.GetPile(owner);
-        var validCards = ExPile.Cards
+        var exhaustPile = PileType.Exhaust.GetPile(owner);
+        var validCards = exhaustPile.Cards
             .Where(c => c.Type != CardType.Status && c.Type != CardType.Curse)
             .ToList();
 

@@ -82,9 +82,9 @@ public class VoidSeed() : AbstractLMCard(1, CardType.Skill, CardRarity.Uncommon,
     {
         if (card == this)
         {
-            CardModel Ec = CreateClone();
+            CardModel clone = CreateClone();
             CardCmd.PreviewCardPileAdd(
-                await CardPileCmd.AddGeneratedCardToCombat(Ec, PileType.Hand, Owner));
+                await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Hand, Owner));
         }
     }
     /// <summary>

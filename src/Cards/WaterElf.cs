@@ -113,8 +113,8 @@ namespace lifemastermod.Scripts.Cards
 			// pile.
 			if (card == this)
 			{
-				var card1 = this.CreateClone();
-				var createdCard = await CardPileCmd.AddGeneratedCardToCombat(card1, PileType.Discard, Owner);
+				var clone = this.CreateClone();
+				var createdCard = await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner);
 				CardCmd.PreviewCardPileAdd(createdCard);
 			}
 		}

@@ -51,15 +51,15 @@ public class MirrorFlower : AbstractLMRelic
         {
             CardSelectorPrefs prefs = new CardSelectorPrefs(this.SelectionScreenPrompt, 1);
             IEnumerable<CardModel> list = await CardSelectCmd.FromHand(choiceContext, Owner, prefs, (CardModel c) => !c.Keywords.Contains(CardKeyword.Exhaust), this);
-            CardModel listt = list.FirstOrDefault();
+            CardModel chosen = list.FirstOrDefault();
             
 
             // The selection may be empty when no card qualifies, so no clone is made then.
-            if (listt != null)
+            if (chosen != null)
             {
-                CardModel cardmodel = listt.CreateClone();
+                CardModel clone = chosen.CreateClone();
 
-                await CardPileCmd.AddGeneratedCardToCombat(cardmodel, PileType.Hand, Owner);
+                await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Hand, Owner);
             }
         }
     }
