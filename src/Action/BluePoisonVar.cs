@@ -62,9 +62,7 @@ namespace lifemastermod.Scripts.Action
 
 			// For example, base 4 with 3 BluePoisonPower stacks previews as 7; outside combat or
 			// without an owner it stays 4.
-			decimal val = BaseValue + (decimal)powerAmount;
-
-			PreviewValue = val;
+			PreviewValue = BaseValue + powerAmount;
 		}
 	}
 

@@ -52,16 +52,15 @@ public class DarkDream()
             await CardCmd.Discard(choiceContext, PileType.Hand.GetPile(Owner).Cards);
             // X cards come from each of the two pools, so the hand ends with 2*X new cards, e.g.
             // X=3 gives 6.
-            int DD_N = energy;
             List<CardModel> ldCardPool = LMList.GetLDList();
             // Both draws use the run's combat generation RNG, so the picks follow the seeded run
             // state.
-            var ldCards = CardFactory.GetForCombat(Owner, ldCardPool, DD_N, Owner.RunState.Rng.CombatCardGeneration);
+            var ldCards = CardFactory.GetForCombat(Owner, ldCardPool, energy, Owner.RunState.Rng.CombatCardGeneration);
             foreach (var card in ldCards){
                 CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card, PileType.Hand, Owner), 1.2f, CardPreviewStyle.MessyLayout);
             }
             List<CardModel> reCardPool = LMList.GetREList();
-            var reCards = CardFactory.GetForCombat(Owner, reCardPool, DD_N, Owner.RunState.Rng.CombatCardGeneration);
+            var reCards = CardFactory.GetForCombat(Owner, reCardPool, energy, Owner.RunState.Rng.CombatCardGeneration);
             foreach (var card in reCards){
                 CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(card, PileType.Hand, Owner), 1.2f, CardPreviewStyle.MessyLayout);
             }
@@ -69,7 +68,7 @@ public class DarkDream()
         // The upgrade bonus is applied here rather than in OnUpgrade, and it fires even when X was
         // 0.
         if (IsUpgraded){
-            await PlayerCmd.GainEnergy(decimal.One, Owner);
+            await PlayerCmd.GainEnergy(1m, Owner);
         }
     }
 

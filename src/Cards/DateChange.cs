@@ -32,10 +32,9 @@ public class DateChange() : AbstractLMCard(0, CardType.Skill, CardRarity.Rare, T
     {
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
         var handPile = PileType.Hand.GetPile(Owner).Cards;
-        var validCards = new List<CardModel>();
         // Filtering by Id also leaves out other copies of this same card, not only the instance
         // being played.
-        validCards = handPile.Where(c => c.Id != Id).ToList();
+        var validCards = handPile.Where(c => c.Id != Id).ToList();
         int count = validCards.Count;
         
         // The clones are built from the list taken before the discard, so the discarded originals

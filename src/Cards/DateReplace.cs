@@ -31,8 +31,7 @@ public class DateReplace() : AbstractLMCard(1, CardType.Skill, CardRarity.Uncomm
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
     {
         var handPile = PileType.Hand.GetPile(Owner).Cards;
-        var validCards = new List<CardModel>();
-        validCards = handPile.Where(c => c != this).ToList();
+        var validCards = handPile.Where(c => c != this).ToList();
         int count = validCards.Count;
         
         // Example with HT=6: holding 4 other cards gives 4+6=10, so the draw is discarded; holding

@@ -29,7 +29,6 @@ public class FrostGhost : AbstractLMCard
     public override IEnumerable<CardKeyword> CanonicalKeywords =>
     [
         .. base.CanonicalKeywords,
-        .. Array.Empty<CardKeyword>(),
     ];
 
     protected override IEnumerable<IHoverTip> ExtraHoverTips =>

@@ -30,7 +30,6 @@ public class Golem : AbstractLMCard
     public override IEnumerable<CardKeyword> CanonicalKeywords =>
     [
         .. base.CanonicalKeywords,
-        .. Array.Empty<CardKeyword>(),
     ];
 
     protected override IEnumerable<IHoverTip> ExtraHoverTips =>

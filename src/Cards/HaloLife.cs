@@ -61,8 +61,6 @@ public class HaloLife : AbstractLMCard
             .Execute(choiceContext);
         //RE>=2时获得RE层力量
         var times = REcount;
-        // The full difference is used as the strength amount; nothing is halved.
-        var halfTimes = times;
         var passes = 1;
         //冰封月
         if (Owner.Creature.HasPower<IceMoonPower>())
@@ -79,7 +77,7 @@ public class HaloLife : AbstractLMCard
                 await PowerCmd.Apply<StrengthPower>(
                     choiceContext, 
                     Owner.Creature,
-                    halfTimes,
+                    times,
                     Owner.Creature,
                     null);
             }

@@ -22,7 +22,6 @@ public class IceMoon : AbstractLMCard
     public override IEnumerable<CardKeyword> CanonicalKeywords =>
     [
         .. base.CanonicalKeywords,
-        .. Array.Empty<CardKeyword>(),
     ];
 
     protected override IEnumerable<IHoverTip> ExtraHoverTips =>

@@ -39,7 +39,7 @@ public class Panda()
         new CalculationBaseVar(Decimal.One),
         new CalculationExtraVar(Decimal.One),
         new CalculatedVar("CalculatedHits")
-            .WithMultiplier((card, _) => (decimal)GetCountOfOtherSameNameCards(card))
+            .WithMultiplier((card, _) => GetCountOfOtherSameNameCards(card))
     ];
 
     /// <summary>

@@ -40,7 +40,7 @@ public class PoisonElf()
         new CalculationBaseVar(Decimal.One),
         new CalculationExtraVar(Decimal.One),
         new CalculatedVar("CalculatedHits")
-            .WithMultiplier((card, _) => (decimal)GetCountOfOtherSameNameCards(card))
+            .WithMultiplier((card, _) => GetCountOfOtherSameNameCards(card))
     ];
 
     private static int GetCountOfOtherSameNameCards(CardModel? currentCard)

@@ -51,15 +51,15 @@ public class RedFate : AbstractLMCard
     
     protected override async Task OnPlay(PlayerChoiceContext choiceContext, CardPlay cardPlay)
     {
-        // The self-damage comes from RE (1), despite the variable's name.
-        var NowDr = (int)DynamicVars["RE"].BaseValue;
+        // The self-damage comes from RE (1).
+        var selfDamage = (int)DynamicVars["RE"].BaseValue;
         VfxCmd.PlayOnCreatureCenter(Owner.Creature, "vfx/vfx_bloody_impact");
         // Unblockable means block never absorbs this cost, and Unpowered keeps damage modifiers
         // from scaling it.
         await CreatureCmd.Damage(
             choiceContext,
             Owner.Creature,
-            (decimal)NowDr,
+            selfDamage,
             ValueProp.Unblockable | ValueProp.Unpowered | ValueProp.Move,
             this
         );

@@ -166,7 +166,7 @@ public class Sardine : AbstractLMCard
     }
     protected override void OnUpgrade()
     {
-        DynamicVars.Damage.UpgradeValueBy(decimal.One );
-        DynamicVars["VigorPower"].UpgradeValueBy(decimal.One );
+        DynamicVars.Damage.UpgradeValueBy(1m);
+        DynamicVars["VigorPower"].UpgradeValueBy(1m);
     }
 }

@@ -90,7 +90,7 @@ public class SeaLove : AbstractLMCard
 
     protected override void OnUpgrade()
     {
-        DynamicVars.Block.UpgradeValueBy(decimal.One );
-        DynamicVars["Dr2"].UpgradeValueBy(decimal.One );
+        DynamicVars.Block.UpgradeValueBy(1m);
+        DynamicVars["Dr2"].UpgradeValueBy(1m);
     }
 }

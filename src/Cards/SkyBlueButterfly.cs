@@ -50,7 +50,7 @@ public class SkyBlueButterfly : AbstractLMCard
     protected override IEnumerable<DynamicVar> CanonicalVars => new[]
     {
         new DamageVar(10,ValueProp.Move),
-        new REcardsVar ("RE",decimal.Zero),
+        new REcardsVar ("RE",0m),
         new DynamicVar("Dr",9),
     };
     
