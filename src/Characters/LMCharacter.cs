@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace lifemastermod.Scripts.Characters;
 
-using Godot;
-using System.Collections.Generic;
 
 
 using global::lifemastermod.Scripts.PatchesNModels;
