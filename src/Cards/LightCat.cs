@@ -62,9 +62,9 @@ public class LightCat() : AbstractLMCard(
         ArgumentNullException.ThrowIfNull(cardPlay.Target, nameof(cardPlay.Target));
         // The hit count equals the number of other live copies, so a lone LightCat hits zero
         // times; its damage comes from having copies in play.
-        int statusCount = (int)((CalculatedVar)DynamicVars["CalculatedHits"]).Calculate(cardPlay.Target);
+        int hitCount = (int)((CalculatedVar)DynamicVars["CalculatedHits"]).Calculate(cardPlay.Target);
         await DamageCmd.Attack(DynamicVars.Damage.BaseValue)
-            .WithHitCount(statusCount)
+            .WithHitCount(hitCount)
             .FromCard(this)
             .Targeting(cardPlay.Target)
             .WithHitFx("vfx/vfx_attack_slash")

@@ -33,21 +33,21 @@ public class MasterJudgement() : AbstractLMCard(
         new CalculationExtraVar(1m),
 
         new CalculatedVar("CalculatedHits").WithMultiplier(static (card, _) =>
-            GetStatuses(card.Owner).Count())
+            GetLiveGroupCards(card.Owner).Count())
     ];
 
     /// <summary>
     /// Glows gold once at least HT live Group cards exist, the same test OnPlay uses to decide on
     /// the kill.
     /// </summary>
-    protected override bool ShouldGlowGoldInternal => GetStatuses(Owner).Count() >= DynamicVars["HT"].BaseValue;
+    protected override bool ShouldGlowGoldInternal => GetLiveGroupCards(Owner).Count() >= DynamicVars["HT"].BaseValue;
     
     
     /// <summary>
     /// Counts cards tagged Group that are not in the Exhaust pile. It reads c.Pile.Type directly,
     /// unlike the per-card counters that first check Pile for null.
     /// </summary>
-    private static IEnumerable<CardModel> GetStatuses(Player owner)
+    private static IEnumerable<CardModel> GetLiveGroupCards(Player owner)
     {
         return owner.PlayerCombatState.AllCards.Where(c =>
             c.Tags.Contains(LMCardTags.Group) && c.Pile.Type != PileType.Exhaust);
@@ -57,9 +57,9 @@ public class MasterJudgement() : AbstractLMCard(
     {
         // With a base of 0 and an extra of 1, the calculated value is the Group card count itself,
         // compared against HT (29).
-        int statusCount = (int)((CalculatedVar)DynamicVars["CalculatedHits"]).Calculate(cardPlay.Target);
+        int groupCount = (int)((CalculatedVar)DynamicVars["CalculatedHits"]).Calculate(cardPlay.Target);
         // Below the threshold the card does nothing at all, yet its energy is still spent.
-        if (statusCount >= DynamicVars["HT"].BaseValue)
+        if (groupCount >= DynamicVars["HT"].BaseValue)
         {
             await CreatureCmd.TriggerAnim(Owner.Creature, "Cast",
                 Owner.Character.CastAnimDelay);

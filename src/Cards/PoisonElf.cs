@@ -80,8 +80,8 @@ public class PoisonElf()
         // upgraded) refills an empty hand.
         await CardCmd.Discard(choiceContext, PileType.Hand.GetPile(Owner).Cards);
 
-        var card = (int)DynamicVars["Dr"].BaseValue;
-        await CardPileCmd.Draw(choiceContext, card, Owner);
+        var drawAmount = (int)DynamicVars["Dr"].BaseValue;
+        await CardPileCmd.Draw(choiceContext, drawAmount, Owner);
     }
 
     public override async Task AfterCardDrawn(PlayerChoiceContext choiceContext, CardModel card, bool fromHandDraw)

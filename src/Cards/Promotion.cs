@@ -31,10 +31,10 @@ public class Promotion()
     {
         await CreatureCmd.TriggerAnim(Owner.Creature, "Cast", Owner.Character.CastAnimDelay);
         var owner = Owner;
-        // The pool comes from the deck pile despite the variable name, so cards generated during
+        // The pool comes from the deck pile, so cards generated during
         // combat cannot be chosen as the seed.
-        var discardPile = PileType.Deck.GetPile(owner).Cards;
-        var validCards = discardPile.ToList(); 
+        var deckPile = PileType.Deck.GetPile(owner).Cards;
+        var validCards = deckPile.ToList(); 
 
         var selectPrefs = new CardSelectorPrefs(SelectionScreenPrompt, 1);
         var selectedCards = (await CardSelectCmd.FromSimpleGrid(choiceContext, validCards, owner, selectPrefs)).ToList();

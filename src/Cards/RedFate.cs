@@ -70,11 +70,11 @@ public class RedFate : AbstractLMCard
         
         foreach (var target in targets)
         {
-            var selectAmount = (int)DynamicVars["Dr"].BaseValue;
+            var vigorAmount = (int)DynamicVars["Dr"].BaseValue;
             await PowerCmd.Apply<VigorPower>(
                 choiceContext,
                 target,
-                selectAmount,
+                vigorAmount,
                 Owner.Creature,
                 this
             );

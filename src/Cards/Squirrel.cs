@@ -76,10 +76,10 @@ public class Squirrel() : AbstractLMCard(
             {
                 // The discard count is read again on every pass, so earlier passes shrink what
                 // later ones may move.
-                int remainingCapacity = PileType.Discard.GetPile(Owner).Cards.Count;
+                int discardCount = PileType.Discard.GetPile(Owner).Cards.Count;
                 // At most 10 cards in the discard pile: with 8 already there and "Dr2" at 3, only
                 // 2 can be picked; with 10 or more, the pass picks nothing.
-                int maxAllowed = Math.Min((int)DynamicVars["Dr2"].BaseValue, 10 - remainingCapacity);
+                int maxAllowed = Math.Min((int)DynamicVars["Dr2"].BaseValue, 10 - discardCount);
                 
                 if (maxAllowed > 0)
                 {
@@ -90,12 +90,12 @@ public class Squirrel() : AbstractLMCard(
                         new CardSelectorPrefs(SelectionScreenPrompt, maxAllowed)
                     );
                     
-                    foreach (CardModel type in selectedCards)
+                    foreach (CardModel card in selectedCards)
                     {
                         // Cards that cannot be upgraded are still moved, just not upgraded.
-                        if (type.IsUpgradable)
+                        if (card.IsUpgradable)
                         {
-                            CardCmd.Upgrade(type, CardPreviewStyle.MessyLayout);
+                            CardCmd.Upgrade(card, CardPreviewStyle.MessyLayout);
                         }
                     }
                     

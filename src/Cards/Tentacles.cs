@@ -130,8 +130,8 @@ public class Tentacles() :
         }
         // The clone goes to the discard pile rather than the hand, so it cannot be drawn again
         // until the discard is reshuffled.
-        CardModel cardClone = CreateClone();
-        CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(cardClone, PileType.Discard, Owner, CardPilePosition.Top), visibility: CardPreviewStyle.QuickPreview);
+        CardModel clone = CreateClone();
+        CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner, CardPilePosition.Top), visibility: CardPreviewStyle.QuickPreview);
     }
 
     protected override void OnUpgrade()

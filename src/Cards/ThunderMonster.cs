@@ -114,8 +114,8 @@ public class ThunderMonster() :
         {
             return;
         }
-        CardModel cardClone = CreateClone();
-        CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(cardClone, PileType.Discard, Owner, CardPilePosition.Top), visibility: CardPreviewStyle.QuickPreview);
+        CardModel clone = CreateClone();
+        CardCmd.PreviewCardPileAdd(await CardPileCmd.AddGeneratedCardToCombat(clone, PileType.Discard, Owner, CardPilePosition.Top), visibility: CardPreviewStyle.QuickPreview);
     }
 
     protected override void OnUpgrade()
