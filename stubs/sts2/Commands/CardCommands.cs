@@ -158,12 +158,9 @@ namespace MegaCrit.Sts2.Core.CardSelection
 
         public CardSelectorPrefs(string prompt, int minSelect, int maxSelect)
         {
-            Prompt = prompt;
             MinSelect = minSelect;
             MaxSelect = maxSelect;
         }
-
-        public string Prompt { get; }
 
         public int MinSelect { get; }
 

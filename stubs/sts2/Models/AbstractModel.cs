@@ -20,14 +20,10 @@ public abstract class AbstractModel
 
     public ModelId Id => _id ??= new ModelId(GetType().Namespace?.Split('.')[0] ?? "", GetType().Name);
 
-    /// <summary>False for the canonical instance ModelDb keeps; true for copies used in play.</summary>
-    public bool IsMutable { get; private set; }
-
     /// <summary>A copy of this model for use in a run or combat.</summary>
     internal AbstractModel MutableCopy()
     {
         AbstractModel copy = (AbstractModel)MemberwiseClone();
-        copy.IsMutable = true;
         copy.DeepCloneFields();
         return copy;
     }

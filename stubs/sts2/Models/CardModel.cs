@@ -43,7 +43,6 @@ public abstract class CardModel : AbstractModel
         Type = type;
         Rarity = rarity;
         TargetType = target;
-        ShowInCardLibrary = showInCardLibrary;
     }
 
     public CardType Type { get; }
@@ -51,8 +50,6 @@ public abstract class CardModel : AbstractModel
     public CardRarity Rarity { get; }
 
     public TargetType TargetType { get; }
-
-    public bool ShowInCardLibrary { get; }
 
     public CardEnergyCost EnergyCost { get; private set; }
 

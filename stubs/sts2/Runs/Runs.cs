@@ -98,16 +98,7 @@ namespace MegaCrit.Sts2.Core.GameActions.Multiplayer
     {
         public HookPlayerChoiceContext(Player player, ulong netId, GameActionType actionType)
         {
-            Player = player;
-            NetId = netId;
-            ActionType = actionType;
         }
-
-        public Player Player { get; }
-
-        public ulong NetId { get; }
-
-        public GameActionType ActionType { get; }
     }
 
     /// <summary>A context in which no choice may be asked.</summary>
